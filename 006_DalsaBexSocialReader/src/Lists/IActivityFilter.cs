@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace DalsaBex.SocialReader.Lists
+{
+    public interface IActivityFilter
+    {
+        void CreateActivityFilters(System.Collections.Generic.List<FilteredActivityList> activityFilters);
+    }
+}

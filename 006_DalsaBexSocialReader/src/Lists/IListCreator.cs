@@ -1,0 +1,7 @@
+namespace DalsaBex.SocialReader.Lists
+{
+  public interface IListCreator
+  {
+    void CreateActivityLists(IRepository repository);
+  }
+}

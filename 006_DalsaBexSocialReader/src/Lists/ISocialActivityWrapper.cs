@@ -1,0 +1,9 @@
+using DalsaBex.SocialReader.Lists;
+
+namespace DalsaBex.SocialReader.Lists
+{
+    public interface ISocialActivityWrapper
+    {
+        SocialActivity SocialActivity { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace DalsaBex.SocialReader
+{
+  public enum TestModeOptions
+  {
+    Disabled,
+    Full,
+    Limited,
+    TrialExpired,
+  }
+}
