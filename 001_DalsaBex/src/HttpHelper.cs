@@ -245,6 +245,29 @@ namespace DalsaBex
         }
 
         /// <summary>
+        /// Sends a request without a body, returning the contents of the result back into a stream through the callback delegate
+        /// </summary>
+        /// <param name="uri">The host to connect to</param>
+        /// <param name="method">HTTP method.</param>
+        /// <param name="requestHeaders">custom request headers</param>
+        /// <param name="requestContentType">Value for the Content - Type header</param>
+        /// <param name="responseContentType">Value for the accepted return content. </param>
+        /// <param name="state">State data</param>
+        /// <param name="callback">Callback delegate</param>
+        /// <param name="errorCallback">Callback for errors</param>
+        public static void Request(Uri uri,
+                                                HttpMethod method,
+                                                IDictionary<string, string> requestHeaders,
+                                                string requestContentType,
+                                                string responseContentType,
+                                                object state,
+                                                Action<Stream, object> callback,
+                                                Action<Exception, object> errorCallback)
+        {
+            Request(uri, method, requestHeaders, requestContentType, responseContentType, null, callback, null, errorCallback, null, state);
+        }
+
+        /// <summary>
         /// Passes the XML passed as a XElement[Linq-XML] as the request body, returning the contents of the result as an XElement[Linq-XML] back to 
         /// </summary>
         /// <param name="host">The host to connect to</param>

@@ -53,7 +53,7 @@ namespace DalsaBex.Social.BaseClasses
 
         protected bool AllowedToAccessProfile
         {
-            get { return (Permissions & SocialPermission.AccessBasicProfile) > 0; }
+            get { return (Permissions & SocialPermission.Profile) > 0; }
             set { }
         }
 

@@ -196,7 +196,7 @@ namespace DalsaBex.Social.BaseClasses
             var profileRequest = WebRequest.Create(new Uri(url));
 
             // Set the method of the request and start an async request to retrieve the user's profile.
-            profileRequest.Method = HttpMethod.Get.ToString();
+            profileRequest.Method = HttpMethod.GET.ToString();
             profileRequest.BeginGetResponse(
                 result =>
                 {

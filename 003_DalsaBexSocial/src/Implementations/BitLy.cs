@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Net;
 using System.Runtime.Serialization.Json;
 using DalsaBex.Social.BaseClasses;
 
@@ -30,7 +31,7 @@ namespace DalsaBex.Social.Implementations
             var url = string.Format(ShortenUrlTemplate, this.ApiSecret, this.ApiKey, HttpUtility.UrlEncode(originalUrl));
             HttpHelper.Request(
                 uri: new Uri(url),
-                method: HttpMethod.Get,
+                method: HttpMethod.GET,
                 requestHeaders: null,
                 requestContentType: ContentTypes.JSON,
                 responseContentType: ContentTypes.JSON,

@@ -7,7 +7,6 @@ using System.Runtime.Serialization;
 using System.Runtime.Serialization.Json;
 using System.Text;
 using System.Net;
-using DalsaBex.Communications;
 using DalsaBex.Social.BaseClasses;
 
 namespace DalsaBex.Social.Implementations
@@ -118,7 +117,7 @@ namespace DalsaBex.Social.Implementations
                 throw new Exception(ErrorUnableToPost);
             }
 
-            HttpHelper.WebRequest(FacebookUserFeedUrl, HttpMethod.Post, string.Empty, ContentTypes.FormUrlEncoded,
+            HttpHelper.WebRequest(FacebookUserFeedUrl, HttpMethod.POST, string.Empty, ContentTypes.FormUrlEncoded,
                 // Write the data portion of the request
                 (reqStrm, state) =>
                 {
@@ -210,7 +209,7 @@ namespace DalsaBex.Social.Implementations
             }
 
             var url = string.Format(FacebookCommentsUrlTemplate, messageId);
-            HttpHelper.WebRequest(url, HttpMethod.Post, string.Empty, ContentTypes.FormUrlEncoded,
+            HttpHelper.WebRequest(url, HttpMethod.POST, string.Empty, ContentTypes.FormUrlEncoded,
                 // Write the data portion of the request
                 (reqStrm, state) =>
                 {
@@ -347,7 +346,7 @@ namespace DalsaBex.Social.Implementations
             }
 
             var url = string.Format(FacebookLikesUrlTemplate, messageId);
-            HttpHelper.WebRequest(url, HttpMethod.Post, string.Empty, ContentTypes.FormUrlEncoded,
+            HttpHelper.WebRequest(url, HttpMethod.POST, string.Empty, ContentTypes.FormUrlEncoded,
                 // Write the data portion of the request
                 (reqStrm, state) =>
                 {
@@ -401,7 +400,7 @@ namespace DalsaBex.Social.Implementations
 
             var url = string.Format(FacebookCheckinsUrlTemplate, this.Profile.Id);
             var coordinates = "{\"latitude\":\"" + location.Latitude + "\", \"longitude\":\"" + location.Longitude + "\"}";
-            HttpHelper.WebRequest(url, HttpMethod.Post, string.Empty, ContentTypes.FormUrlEncoded,
+            HttpHelper.WebRequest(url, HttpMethod.POST, string.Empty, ContentTypes.FormUrlEncoded,
                 // Write the data portion of the request
                  (reqStrm, state) =>
                  {
@@ -469,7 +468,7 @@ namespace DalsaBex.Social.Implementations
             }
 
             var url = string.Format(FacebookLinksUrlTemplate, this.Profile.Id);
-            HttpHelper.WebRequest(url, HttpMethod.Post, string.Empty, ContentTypes.FormUrlEncoded,
+            HttpHelper.WebRequest(url, HttpMethod.POST, string.Empty, ContentTypes.FormUrlEncoded,
                 // Write the data portion of the request
                 (reqStrm, state) =>
                 {
@@ -535,7 +534,7 @@ namespace DalsaBex.Social.Implementations
 
             var url = string.Format(FacebookVideosUrlTemplate, this.Profile.Id);
             var boundary = "---------------------------" + System.DateTime.Now.Ticks.ToString("x");
-            HttpHelper.WebRequest(url, HttpMethod.Post, string.Empty, string.Format(ContentTypes.MultiPartForm, boundary),
+            HttpHelper.WebRequest(url, HttpMethod.POST, string.Empty, string.Format(ContentTypes.MultiPartForm, boundary),
                 // Pre file parameters
                 (reqStrm, state) =>
                 {
@@ -599,7 +598,7 @@ namespace DalsaBex.Social.Implementations
             }
             var url = string.Format(FacebookPhotosUrlTemplate, Profile.Id);
             var boundary = "---------------------------" + System.DateTime.Now.Ticks.ToString("x");
-            HttpHelper.WebRequest(url, HttpMethod.Post, string.Empty, string.Format(ContentTypes.MultiPartForm, boundary),
+            HttpHelper.WebRequest(url, HttpMethod.POST, string.Empty, string.Format(ContentTypes.MultiPartForm, boundary),
                 // Pre-file parameters
                 (reqStrm, state) =>
                 {

@@ -5,7 +5,6 @@ using System.Net;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Json;
 using DalsaBex.Social.BaseClasses;
-using DalsaBex.Social.Contracts;
 
 namespace DalsaBex.Social.Implementations
 {

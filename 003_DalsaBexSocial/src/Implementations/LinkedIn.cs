@@ -12,7 +12,6 @@ namespace DalsaBex.Social.Implementations
     using System.Xml.Linq;
     using Microsoft.Phone.Controls;
     using DalsaBex.Social.BaseClasses;
-    using DalsaBex.Social.Contracts;
 
     public class LinkedIn : BaseSocial
     {

@@ -6,7 +6,6 @@ using System.Runtime.Serialization;
 using System.Runtime.Serialization.Json;
 using System.Net;
 using System.Device.Location;
-using DalsaBex.Communications;
 using DalsaBex.Social.BaseClasses;
 
 namespace DalsaBex.Social.Implementations
