@@ -1,15 +1,18 @@
 // The example: plays the phone's part (the stand-in Application with its theme resources and root
 // frame), then, for each part, creates the real classes, sets them going and prints what they did.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Windows;
+using System.Windows.Navigation;
 using DalsaBex.BaseClasses;
 using DalsaBex.Interfaces;
 using DalsaBex.Social;
 using DalsaBex.Social.Implementations;
 using DalsaBex.WindowsPhone.Controls;
 using Microsoft.Phone.Controls;
+using Microsoft.Phone.Shell;
 
 namespace DalsaBex.Example
 {
@@ -26,16 +29,55 @@ namespace DalsaBex.Example
         }
     }
 
-    public class ExampleViewModel : TypedViewModelBase<ExampleRepository>
+    public enum ItemBar { Refresh, Share }
+
+    public enum ItemBarStates { Loading, Ready }
+
+    public class ExampleViewModel : ApplicationBarStateViewModelBase<ExampleRepository, ItemBarStates, ItemBar>
     {
         public ExampleViewModel(ExampleRepository repository, IDispatcher dispatcher, INavigation navigation)
             : base(repository, dispatcher, navigation)
         {
+            DefaultState = ItemBarStates.Loading;
+            StateDefinitions = new Dictionary<ItemBarStates, ApplicationBarStateDefinition<ItemBarStates, ItemBar>>
+            {
+                { ItemBarStates.Loading, new ApplicationBarStateDefinition<ItemBarStates, ItemBar>(() => Visibility.Visible, null, null) },
+                { ItemBarStates.Ready, new ApplicationBarStateDefinition<ItemBarStates, ItemBar>(() => Visibility.Visible, null,
+                    new Dictionary<ItemBar, Func<bool>> { { ItemBar.Refresh, () => true }, { ItemBar.Share, () => Id != null } }) }
+            };
+        }
+
+        public string Id { get; private set; }
+
+        public override void OnNavigatedTo(NavigationEventArgs navigationEventArgs, NavigationContext context, IDictionary<string, object> state, bool firstLoad)
+        {
+            base.OnNavigatedTo(navigationEventArgs, context, state, firstLoad);
+            Id = Navigation.FindParameterValue<Item, string>(context, x => x.Id, s => s);
+        }
+
+        public override void LoadViewModelData(bool isFirstLoad)
+        {
+            base.LoadViewModelData(isFirstLoad);
+            LoadingText = "Loading item " + Id;
+            Thread.Sleep(100);
+        }
+
+        public override void ViewModelLoadComplete(bool isFirstLoad)
+        {
+            ChangeApplicationBarState(ItemBarStates.Ready);
+            base.ViewModelLoadComplete(isFirstLoad);
         }
     }
 
-    public class ItemPage : PhoneApplicationPage
+    public class ItemPage : BasePhonePage
     {
+        public ItemPage()
+        {
+            ApplicationBar = new ApplicationBar();
+            ApplicationBar.Buttons.Add(new ApplicationBarIconButton { Text = "Refresh" });
+            ApplicationBar.Buttons.Add(new ApplicationBarIconButton { Text = "Share" });
+            DataContext = ((ExampleLocator)Application.Current.Resources["Locator"]).CurrentViewModel<ExampleViewModel>();
+        }
     }
 
     public class Item
@@ -60,12 +102,16 @@ namespace DalsaBex.Example
             var app = new Application { RootVisual = new PhoneApplicationFrame() };
             app.Start();
 
-            // 001: a view model from the locator navigates to a page, which reads the parameter back.
-            var viewModel = new ExampleLocator().CurrentViewModel<ExampleViewModel>();
-            viewModel.Navigation.Navigate(typeof(ItemPage), NavigationParameter<Item, string>.Create(new Item { Id = "42" }, x => x.Id));
-            var page = WaitFor(() => Utilities.RootFrame.Content as ItemPage);
-            Console.WriteLine("001 navigated to {0}, Id = {1}", Utilities.RootFrame.CurrentSource,
-                viewModel.Navigation.FindParameterValue<Item, string>(page.NavigationContext, x => x.Id, s => s));
+            // 001: a page navigated to with a parameter loads its view model, which switches the page's bar.
+            app.Resources["Locator"] = new ExampleLocator();
+            var frame = Utilities.RootFrame;
+            new ExampleLocator().CurrentViewModel<ExampleViewModel>().Navigation.Navigate(typeof(ItemPage), NavigationParameter<Item, string>.Create(new Item { Id = "42" }, x => x.Id));
+            var page = WaitFor(() => frame.Content as ItemPage);
+            var viewModel = (ExampleViewModel)page.DataContext;
+            WaitFor(() => viewModel.IsLoading ? viewModel : null);
+            Console.WriteLine("001 navigated to {0}; bar while loading: [{1}]", frame.CurrentSource, Bar(page));
+            WaitFor(() => viewModel.IsLoading ? null : viewModel);
+            Console.WriteLine("001 loaded item {0} ({1}); bar now: [{2}]", viewModel.Id, viewModel.LoadingText, Bar(page));
 
             // 002: the emulator's position watcher reports its first position.
             var watcher = GeoWatcher.Utilities.PickDeviceGeoPositionWatcher();
@@ -86,6 +132,11 @@ namespace DalsaBex.Example
             Console.WriteLine("005 last run {0}", new ExampleSettings().LastRun);
 
             app.Exit();
+        }
+
+        private static string Bar(BasePhonePage page)
+        {
+            return string.Join(", ", page.ApplicationBar.Buttons.Cast<IApplicationBarMenuItem>().Select(b => b.Text));
         }
 
         private static T WaitFor<T>(Func<T> value) where T : class

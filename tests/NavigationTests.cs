@@ -6,19 +6,6 @@ using Xunit;
 
 namespace DalsaBex.Tests
 {
-    /// <summary>An app's own repository, locator, view model and page, as its XAML and classes would be.</summary>
-    public class TestRepository : IBaseRepository
-    {
-    }
-
-    public class TestLocator : LocatorBase
-    {
-        public TestLocator()
-        {
-            Repository = new TestRepository();
-        }
-    }
-
     public class Item
     {
         public string Id { get; set; }

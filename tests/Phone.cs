@@ -4,6 +4,7 @@ using System;
 using System.Diagnostics;
 using System.Threading;
 using System.Windows;
+using DalsaBex.BaseClasses;
 using Microsoft.Phone.Controls;
 using Xunit;
 
@@ -22,7 +23,21 @@ namespace DalsaBex.Tests
         {
             var app = new Application();
             app.RootVisual = new PhoneApplicationFrame();
+            app.Resources["Locator"] = new TestLocator();
             return app;
+        }
+
+        /// <summary>Navigates the root frame to the page class, as the app's links do, and waits for it to load.</summary>
+        public static TPage Open<TPage>() where TPage : BasePhonePage
+        {
+            Frame.Navigate(new Uri("/DalsaBex.Tests;component/" + typeof(TPage).Name + ".xaml", UriKind.Relative));
+            return WaitFor(() => Frame.Content as TPage);
+        }
+
+        /// <summary>Waits for the view model's log to hold the entry.</summary>
+        public static void WaitForLog(ListViewModel viewModel, string entry)
+        {
+            WaitFor(() => viewModel.Log.Contains(entry));
         }
 
         /// <summary>Polls until the value is there (not null or false), failing after a while.</summary>

@@ -90,6 +90,15 @@ namespace DalsaBex.BaseClasses
                     vm.UpdateApplicationBarItemByName += UpdateApplicationBarItemByName;
                 }
 
+                var applicationBarVM = ViewModel<IApplicationBarViewModel>();
+                if (applicationBarVM != null)
+                {
+                    applicationBarVM.HideApplicationBarItemByName += HideApplicationBarItemByName;
+                    applicationBarVM.ShowApplicationBarItemByName += ShowApplicationBarItemByName;
+                    applicationBarVM.EnableApplicationBarItemByName += EnableApplicationBarItemByName;
+                    applicationBarVM.UpdateApplicationBarItemByName += UpdateApplicationBarItemByName;
+                }
+
                 IPanoramaOrPivotViewModel panoramaOrPivotVM = ViewModel<IPanoramaOrPivotViewModel>();
                 if (panoramaOrPivotVM != null)
                 {
@@ -281,7 +290,7 @@ namespace DalsaBex.BaseClasses
         {
             if (ApplicationBar != null)
             {
-                string itemName = e.Parameter1;
+                string itemName = e.Parameter1.ToLower().Replace("_", " ");
                 string updatedText = e.Parameter2;
                 string updatedIcon = e.Parameter3;
 
@@ -290,7 +299,8 @@ namespace DalsaBex.BaseClasses
                     if (item.Text.ToLower() == itemName)
                     {
                         item.Text = updatedText;
-                        item.IconUri = new Uri(updatedIcon, UriKind.Relative);
+                        if (updatedIcon != null)
+                            item.IconUri = new Uri(updatedIcon, UriKind.Relative);
 
                         return;
                     }

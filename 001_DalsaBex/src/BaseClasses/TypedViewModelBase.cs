@@ -344,7 +344,11 @@ namespace DalsaBex.BaseClasses
 			var ea = new CancelEventArgs();
 			GoingHome(ea);
 			if (ea.Cancel)
+			{
+				// The home page is reached, or going home was refused: the app is no longer navigating home.
+				IsNavigatingHome = false;
 				return false;
+			}
 
 			IsNavigatingHome = true;
 			var goingHome = GoBack();
