@@ -2,10 +2,12 @@
 // frame), then, for each part, creates the real classes, sets them going and prints what they did.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows;
 using System.Windows.Navigation;
+using DalsaBex.ApplicationServices;
 using DalsaBex.BaseClasses;
 using DalsaBex.Interfaces;
 using DalsaBex.Social;
@@ -98,9 +100,8 @@ namespace DalsaBex.Example
     {
         public static void Main()
         {
-            // The phone: the app with its resources and root frame, started by the host.
+            // The phone: the app with its resources and root frame (the host starts it below).
             var app = new Application { RootVisual = new PhoneApplicationFrame() };
-            app.Start();
 
             // 001: a page navigated to with a parameter loads its view model, which switches the page's bar.
             app.Resources["Locator"] = new ExampleLocator();
@@ -112,6 +113,19 @@ namespace DalsaBex.Example
             Console.WriteLine("001 navigated to {0}; bar while loading: [{1}]", frame.CurrentSource, Bar(page));
             WaitFor(() => viewModel.IsLoading ? null : viewModel);
             Console.WriteLine("001 loaded item {0} ({1}); bar now: [{2}]", viewModel.Id, viewModel.LoadingText, Bar(page));
+
+            // 001: the remote file cache, listed in the app's lifetime objects, fetches a file when the app starts.
+            var remote = Path.Combine(Path.GetTempPath(), "dalsabex-example.txt");
+            File.WriteAllText(remote, "fetched at " + DateTime.Now.ToString("T"));
+            var cache = new RemoteToLocalFileManagerService();
+            cache.Files.Add(new RemoteFileInfo { Name = "example", RemoteFileUri = new Uri(remote).AbsoluteUri });
+            var fetched = new ManualResetEvent(false);
+            cache.FileUpdated += (s, e) => fetched.Set();
+            app.ApplicationLifetimeObjects.Add(cache);
+            app.Start();
+            fetched.WaitOne(10000);
+            using (var reader = new StreamReader(cache["example"].OpenFileStream()))
+                Console.WriteLine("001 cached {0} as {1}: {2}", cache["example"].RemoteFileUri, cache["example"].CachedFile, reader.ReadToEnd());
 
             // 002: the emulator's position watcher reports its first position.
             var watcher = GeoWatcher.Utilities.PickDeviceGeoPositionWatcher();

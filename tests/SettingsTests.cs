@@ -1,7 +1,18 @@
+using System;
+using System.Collections.Generic;
+using System.IO.IsolatedStorage;
+using System.Runtime.Serialization;
 using Xunit;
 
 namespace DalsaBex.Tests
 {
+    [DataContract]
+    public class Cached
+    {
+        [DataMember] public string Name { get; set; }
+        [DataMember] public List<Cached> Children { get; set; }
+    }
+
     public class SettingsTests
     {
         /// <summary>An app's settings, as CoreSettings and the social networks' settings are written.</summary>
@@ -18,27 +29,78 @@ namespace DalsaBex.Tests
                 get { return RetrieveSetting(() => Count); }
                 set { WriteSetting(() => Count, value); }
             }
+
+            public DateTime Stamp
+            {
+                get { return RetrieveSetting<DateTime>(StampKey); }
+                set { WriteSetting(StampKey, value); }
+            }
+
+            private string StampKey() { return "stamp"; }
+
+            public bool Exists(string key) { return ValueExists(key); }
+            public bool CountExists() { return ValueExists(() => Count); }
+            public void ClearName() { ClearSetting("name"); }
+            public void ClearCount() { ClearSetting(() => Count); }
+            public void ClearStamp() { ClearSetting(StampKey); }
+            public bool Cache(object data) { return CacheToDisk(data, "settings-test.json"); }
+            public T Load<T>() { return LoadFromDisk<T>("settings-test.json"); }
         }
 
         class ReaderStyleSettings : DalsaBex.Settings.ApplicationSettings
         {
             public string Name
             {
-                get { return RetrieveSetting<string>("name"); }
-                set { WriteSetting("name", value); }
+                get { return RetrieveSetting<string>("reader-name"); }
+                set { WriteSetting("reader-name", value); }
             }
+
+            public bool Exists() { return ValueExists("reader-name"); }
+            public void Clear() { ClearSetting("reader-name"); }
+            public bool Cache(object data) { return CacheToDisk(data, "reader-test.json"); }
+            public T Load<T>() { return LoadFromDisk<T>("reader-test.json"); }
         }
 
         [Fact]
-        public void AWrittenValueReadsBackFromStorage()
+        public void SettingsWriteReadClearAndCacheToDisk()
         {
-            new CoreStyleSettings { Name = "n", Count = 4 };
+            var settings = new CoreStyleSettings { Name = "n", Count = 4, Stamp = new DateTime(2012, 1, 2) };
             var fresh = new CoreStyleSettings();
             Assert.Equal("n", fresh.Name);
             Assert.Equal(4, fresh.Count);
+            Assert.Equal(new DateTime(2012, 1, 2), fresh.Stamp);
+            Assert.True(fresh.Exists("CoreStyleSettings:Count") && fresh.CountExists() && fresh.Exists("stamp"));
 
-            new ReaderStyleSettings { Name = "r" };
+            settings.ClearName();
+            settings.ClearCount();
+            settings.ClearStamp();
+            Assert.Null(settings.Name);
+            Assert.Equal(0, settings.Count);
+            Assert.Equal(DateTime.MinValue, settings.Stamp);
+            Assert.False(settings.CountExists());
+            settings.Name = "again";
+            settings.ClearAllSettings();
+            Assert.Null(settings.Name);
+
+            var graph = new Cached { Name = "root", Children = new List<Cached> { new Cached { Name = "leaf" } } };
+            Assert.True(settings.Cache(graph));
+            Assert.Equal("leaf", new CoreStyleSettings().Load<Cached>().Children[0].Name);
+            Assert.True(settings.Cache(null));
+            Assert.False(IsolatedStorageFile.GetUserStoreForApplication().FileExists("settings-test.json"));
+            Assert.Null(settings.Load<Cached>());
+
+            var reader = new ReaderStyleSettings { Name = "r" };
             Assert.Equal("r", new ReaderStyleSettings().Name);
+            Assert.True(reader.Exists());
+            reader.Clear();
+            Assert.Null(reader.Name);
+            reader.Name = "r2";
+            reader.ClearAllSettings();
+            Assert.Null(reader.Name);
+            Assert.True(reader.Cache(graph));
+            Assert.Equal("root", reader.Load<Cached>().Name);
+            Assert.True(reader.Cache(null));
+            Assert.Null(reader.Load<Cached>());
         }
     }
 }

@@ -170,6 +170,7 @@ namespace DalsaBex
         {
             lock (LockObject)
             {
+                inMemorySettings.Clear();
                 try
                 {
                     IsolatedStorageSettings.ApplicationSettings.Clear();

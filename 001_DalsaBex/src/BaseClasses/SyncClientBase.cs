@@ -75,8 +75,9 @@ namespace DalsaBex.BaseClasses
       // Replace changes every "Async" in the name, not only the suffix.
       string eventName = asyncMethodInfo.Name.Replace("Async", "Completed");
 
-      // Get the completed event.
-      var completedEvent = this.Proxy.GetType().GetEvent(eventName);
+      // Get the completed event. The proxy is kept here, since Dispose may drop it while this call waits.
+      var proxy = this.Proxy;
+      var completedEvent = proxy.GetType().GetEvent(eventName);
 
       // Set the data attribute.
       TResult data = default(TResult);
@@ -104,11 +105,11 @@ namespace DalsaBex.BaseClasses
         SyncClientBase<TClientBase, TServiceInterface>.DownloadWait.WaitOne();
 
         // Unsubscribe the event (remove our handler).
-        completedEvent.RemoveEventHandler(this.Proxy, handler);
+        completedEvent.RemoveEventHandler(proxy, handler);
 
 
-            // Check for errors.
-            if (data.Error != null)
+            // Check for errors. A caller released by Dispose has no result.
+            if (data != null && data.Error != null)
             {
                 // An error occurred - throw it.
                 throw data.Error;
