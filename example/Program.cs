@@ -2,6 +2,7 @@
 // frame), then, for each part, creates the real classes, sets them going and prints what they did.
 using System;
 using System.Collections.Generic;
+using System.Device.Location;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -127,11 +128,32 @@ namespace DalsaBex.Example
             using (var reader = new StreamReader(cache["example"].OpenFileStream()))
                 Console.WriteLine("001 cached {0} as {1}: {2}", cache["example"].RemoteFileUri, cache["example"].CachedFile, reader.ReadToEnd());
 
-            // 002: the emulator's position watcher reports its first position.
+            // 002: the emulator's watcher reports its first positions; a short route is watched and
+            // the resolver gives the address of the position that has one.
             var watcher = GeoWatcher.Utilities.PickDeviceGeoPositionWatcher();
-            watcher.PositionChanged += (s, e) => Console.WriteLine("002 position {0}, {1}", e.Position.Location.Latitude, e.Position.Location.Longitude);
+            var seen = new List<GeoCoordinate>();
+            watcher.StatusChanged += (s, e) => Console.WriteLine("002 watcher {0}", e.Status);
+            watcher.PositionChanged += (s, e) => { lock (seen) seen.Add(e.Position.Location); };
             watcher.Start();
+            WaitFor(() => seen.Count >= 2 ? seen : null);
             watcher.Stop();
+            Console.WriteLine("002 first positions {0}, {1} and {2}, {3}: {4:F2} km apart", seen[0].Latitude, seen[0].Longitude,
+                seen[1].Latitude, seen[1].Longitude, GeoWatcher.Utilities.DistanceBetweenTwoPoints(seen[0], seen[1]));
+            var route = new GeoWatcher.TimerGeoPositionWatcher(new[]
+            {
+                new GeoWatcher.GeoEvent { Latitude = -37.998352, Longitude = 145.023596, Timeout = TimeSpan.FromMilliseconds(100) },
+                new GeoWatcher.GeoEvent { Latitude = -37.998152, Longitude = 145.013596, Timeout = TimeSpan.FromMilliseconds(100) }
+            });
+            var resolver = GeoWatcher.Utilities.PickAddressResolver();
+            route.PositionChanged += (s, e) =>
+            {
+                var address = resolver.ResolveAddress(e.Position.Location);
+                Console.WriteLine("002 at {0}, {1}: {2}", e.Position.Location.Latitude, e.Position.Location.Longitude,
+                    address.IsUnknown ? "no address" : address.AddressLine1 + ", " + address.City);
+            };
+            route.Start();
+            Thread.Sleep(150);
+            route.Stop();
 
             // 003: the social networks, before anyone signs in.
             foreach (ISocial network in new ISocial[] { new Twitter(), new Facebook(), new BitLy() })

@@ -43,7 +43,7 @@ namespace DalsaBex.GeoWatcher
                                  new GeoEvent { 
                                      Latitude = -37.929036,
                                      Longitude = 145.021279, 
-                                     Timeout = new TimeSpan(1, 0, 3) 
+                                     Timeout = new TimeSpan(0, 0, 3) 
                                  },
                                  new GeoEvent { 
                                      Latitude = -37.998352, 
