@@ -7,6 +7,8 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
 using System.Windows.Navigation;
 using DalsaBex.ApplicationServices;
 using DalsaBex.BaseClasses;
@@ -159,15 +161,27 @@ namespace DalsaBex.Example
             foreach (ISocial network in new ISocial[] { new Twitter(), new Facebook(), new BitLy() })
                 Console.WriteLine("003 {0}: authenticated {1}, can post {2}", network.Network, network.IsAuthenticated, network.CanPost);
 
-            // 004: an HTML text becomes text blocks and links.
-            var block = new HtmlTextBlock { Text = "<b>Hello</b> from <a href=\"http://example.com/\">a link</a>" };
-            Console.WriteLine("004 built a {0}, links: {1}", block.Content.GetType().Name, string.Join(", ", block.Links.Select(l => l.Url)));
+            // 004: an HTML text becomes an element tree of text blocks, runs, links and images.
+            var block = new HtmlTextBlock { Text = "<p>Hello <b>bold</b> world</p><a href=\"http://example.com/\">a link</a> for @dalsabex" };
+            Console.WriteLine("004 built: {0}", Describe(block.Content));
 
             // 005: a setting written and read back.
             new ExampleSettings { LastRun = DateTime.Now.ToString("s") };
             Console.WriteLine("005 last run {0}", new ExampleSettings().LastRun);
 
             app.Exit();
+        }
+
+        private static string Describe(object element)
+        {
+            var panel = element as StackPanel;
+            if (panel != null) return "StackPanel[" + string.Join(", ", panel.Children.Select(Describe)) + "]";
+            var text = element as TextBlock;
+            if (text != null)
+                return "TextBlock(" + string.Join(" + ", text.Inlines.OfType<Run>().Select(r => (r.FontWeight.Equals(FontWeights.Bold) ? "bold " : "") + "\"" + r.Text + "\"")) + ")";
+            var link = element as HyperlinkButton;
+            if (link != null) return "HyperlinkButton(" + link.Content + " -> " + link.NavigateUri + ")";
+            return element.GetType().Name;
         }
 
         private static string Bar(BasePhonePage page)
