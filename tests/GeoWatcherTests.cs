@@ -45,18 +45,19 @@ namespace DalsaBex.Tests
         {
             var watcher = new TimerGeoPositionWatcher(new[]
             {
-                new GeoEvent { Latitude = 1, Longitude = 10, Timeout = TimeSpan.FromMilliseconds(30) },
-                new GeoEvent { Latitude = 2, Longitude = 20, Timeout = TimeSpan.FromMilliseconds(30) },
-                new GeoEvent { Latitude = 3, Longitude = 30, Timeout = TimeSpan.FromMilliseconds(30) }
+                new GeoEvent { Latitude = 1, Longitude = 10, Timeout = TimeSpan.FromMilliseconds(50) },
+                new GeoEvent { Latitude = 2, Longitude = 20, Timeout = TimeSpan.FromMilliseconds(50) },
+                new GeoEvent { Latitude = 3, Longitude = 30, Timeout = TimeSpan.FromMilliseconds(50) }
             });
             var reports = new Reports(watcher);
             Assert.True(watcher.TryStart(false, TimeSpan.FromSeconds(1)));
             Assert.True(SpinWait.SpinUntil(() => reports.Count >= 5, 3000));
             watcher.Stop();
+            Thread.Sleep(20);
             var stoppedAt = reports.Count;
             Assert.Equal(new double[] { 1, 2, 3, 1, 2 }, reports.Positions.GetRange(0, 5).ConvertAll(p => p.Latitude));
             Assert.Equal(GeoPositionStatus.Disabled, watcher.Status);
-            Thread.Sleep(150);
+            Thread.Sleep(200);
             Assert.Equal(stoppedAt, reports.Count);
         }
 

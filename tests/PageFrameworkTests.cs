@@ -230,6 +230,7 @@ namespace DalsaBex.Tests
             Assert.Same(second, Phone.OnUI(() => Phone.Frame.Content));
             delayed();
             Phone.WaitFor(() => Phone.Frame.Content == list);
+            Phone.WaitForLog(list.Model, "complete False on UI");
 
             second = Phone.Open<SecondPage>();
             Phone.WaitForLog(second.Model, "complete True on UI");

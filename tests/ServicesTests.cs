@@ -6,6 +6,7 @@ using System.IO.IsolatedStorage;
 using System.Net;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
+using System.Text;
 using System.Threading;
 using System.Windows;
 using System.Windows.Media.Imaging;
@@ -71,11 +72,18 @@ namespace DalsaBex.Tests
             var release = new ManualResetEventSlim(true);
             using (var server = new TestServer(context =>
             {
-                var identity = (HttpListenerBasicIdentity)context.User.Identity;
-                lock (requests) requests.Add(context.Request.Url.PathAndQuery + " " + identity.Name + ":" + identity.Password);
+                var authorization = context.Request.Headers["Authorization"];
+                if (authorization == null)
+                {
+                    context.Response.AddHeader("WWW-Authenticate", "Basic realm=\"files\"");
+                    TestServer.Answer(context, 401, "");
+                    return;
+                }
+                var credentials = Encoding.UTF8.GetString(Convert.FromBase64String(authorization.Substring("Basic ".Length)));
+                lock (requests) requests.Add(context.Request.Url.PathAndQuery + " " + credentials);
                 release.Wait();
                 TestServer.Answer(context, 200, "content " + requests.Count);
-            }, AuthenticationSchemes.Basic))
+            }))
             {
                 File.WriteAllText(Path.Combine(AppContext.BaseDirectory, "packaged.txt"), "packaged");
                 var name = Guid.NewGuid().ToString("N");
@@ -84,18 +92,18 @@ namespace DalsaBex.Tests
                     Name = name + path, RemoteFileUri = server.Url + path, UpdatePeriodInHours = hours,
                     Username = "u", Password = "p", PackagedFilePath = "/packaged.txt", MakeUnique = path == "a"
                 };
+                var updated = new List<string>();
                 Func<RemoteFileInfo[], RemoteToLocalFileManagerService> start = files =>
                 {
                     var app = Phone.NewApp();
                     var service = new RemoteToLocalFileManagerService();
                     service.Files.AddRange(files);
+                    service.FileUpdated += (s, e) => { lock (updated) updated.Add(e.Parameter1.Name); };
                     app.ApplicationLifetimeObjects.Add(service);
                     app.Start();
                     return service;
                 };
-                var updated = new List<string>();
                 var first = start(new[] { file("a", 1) });
-                first.FileUpdated += (s, e) => { lock (updated) updated.Add(e.Parameter1.Name); };
                 Phone.WaitFor(() => updated.Count == 1);
                 var cached = first[name + "a"].CachedFile;
                 Assert.StartsWith(RemoteFileInfo.LocalFilePrefix, cached);
@@ -105,12 +113,10 @@ namespace DalsaBex.Tests
 
                 // A fresh cache is kept; a stale one is downloaded again and the old copy deleted.
                 var second = start(new[] { file("a", 1), file("b", 0) });
-                second.FileUpdated += (s, e) => { lock (updated) updated.Add(e.Parameter1.Name); };
                 Phone.WaitFor(() => updated.Count == 2);
                 Assert.Equal(name + "b", updated[1]);
                 Assert.Equal(2, requests.Count);
                 var third = start(new[] { file("a", 0) });
-                third.FileUpdated += (s, e) => { lock (updated) updated.Add(e.Parameter1.Name); };
                 Phone.WaitFor(() => updated.Count == 3);
                 var store = IsolatedStorageFile.GetUserStoreForApplication();
                 Assert.False(store.FileExists(cached));
@@ -124,7 +130,6 @@ namespace DalsaBex.Tests
                 // Stopping the service while a download waits: nothing more is raised or fetched.
                 release.Reset();
                 var stopped = start(new[] { file("c", 0), file("d", 0) });
-                stopped.FileUpdated += (s, e) => { lock (updated) updated.Add(e.Parameter1.Name); };
                 Phone.WaitFor(() => requests.Count == 4);
                 Application.Current.Exit();
                 release.Set();

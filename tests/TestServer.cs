@@ -12,14 +12,13 @@ namespace DalsaBex.Tests
     {
         private readonly HttpListener listener = new HttpListener();
 
-        public TestServer(Action<HttpListenerContext> handle, AuthenticationSchemes schemes = AuthenticationSchemes.Anonymous)
+        public TestServer(Action<HttpListenerContext> handle)
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             Url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
             probe.Stop();
             listener.Prefixes.Add(Url);
-            listener.AuthenticationSchemes = schemes;
             listener.Start();
             new Thread(() =>
             {

@@ -34,7 +34,7 @@ namespace System.Windows
             var component = path.IndexOf(";component/", StringComparison.Ordinal);
             if (component >= 0) path = path.Substring(component + ";component/".Length);
             path = Path.Combine(AppContext.BaseDirectory, path);
-            return File.Exists(path) ? new StreamResourceInfo(File.OpenRead(path), null) : null;
+            return File.Exists(path) ? new StreamResourceInfo(File.OpenRead(path)) : null;
         }
 
         /// <summary>The host starts the app: its lifetime objects start, on the UI thread.</summary>
@@ -91,13 +91,11 @@ namespace System.Windows.Resources
 {
     public class StreamResourceInfo
     {
-        public StreamResourceInfo(Stream stream, string contentType)
+        public StreamResourceInfo(Stream stream)
         {
             Stream = stream;
-            ContentType = contentType;
         }
 
         public Stream Stream { get; private set; }
-        public string ContentType { get; private set; }
     }
 }

@@ -13,8 +13,6 @@ using Microsoft.Phone.Shell;
 
 namespace System.Windows.Navigation
 {
-    public enum NavigationMode { New, Back, Forward, Refresh, Reset }
-
     public class NavigationEventArgs : EventArgs
     {
         public NavigationEventArgs(object content, Uri uri)
@@ -25,19 +23,16 @@ namespace System.Windows.Navigation
 
         public object Content { get; private set; }
         public Uri Uri { get; private set; }
-        public NavigationMode NavigationMode { get; set; }
     }
 
     public class NavigatingCancelEventArgs : CancelEventArgs
     {
-        public NavigatingCancelEventArgs(Uri uri, NavigationMode mode)
+        public NavigatingCancelEventArgs(Uri uri)
         {
             Uri = uri;
-            NavigationMode = mode;
         }
 
         public Uri Uri { get; private set; }
-        public NavigationMode NavigationMode { get; private set; }
     }
 
     public sealed class NavigationContext
@@ -98,17 +93,16 @@ namespace System.Windows.Controls
 
         private void Go(Uri uri, JournalEntry back)
         {
-            var mode = back == null ? NavigationMode.New : NavigationMode.Back;
             var old = Content as Page;
             if (old != null)
             {
-                var navigating = new NavigatingCancelEventArgs(uri, mode);
+                var navigating = new NavigatingCancelEventArgs(uri);
                 old.OnNavigatingFrom(navigating);
                 if (navigating.Cancel) return;
             }
             var page = back != null ? back.Page : CreatePage(uri);
             if (old != null)
-                old.OnNavigatedFrom(new NavigationEventArgs(page, uri) { NavigationMode = mode });
+                old.OnNavigatedFrom(new NavigationEventArgs(page, uri));
             if (back != null) Journal.Pop();
             else if (old != null) Journal.Push(new JournalEntry(CurrentSource, old));
 
@@ -123,7 +117,7 @@ namespace System.Windows.Controls
             page.NavigationContext = new NavigationContext(query);
             Content = page;
             CurrentSource = uri;
-            page.OnNavigatedTo(new NavigationEventArgs(page, uri) { NavigationMode = mode });
+            page.OnNavigatedTo(new NavigationEventArgs(page, uri));
             Dispatcher.BeginInvoke(page.RaiseLoaded);
         }
 

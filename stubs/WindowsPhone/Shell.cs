@@ -13,7 +13,6 @@ namespace Microsoft.Phone.Shell
     {
         string Text { get; set; }
         bool IsEnabled { get; set; }
-        event EventHandler Click;
     }
 
     public interface IApplicationBarIconButton : IApplicationBarMenuItem
@@ -53,7 +52,6 @@ namespace Microsoft.Phone.Shell
 
         public string Text { get; set; }
         public bool IsEnabled { get; set; }
-        public event EventHandler Click;
     }
 
     public class ApplicationBarIconButton : ApplicationBarMenuItem, IApplicationBarIconButton
