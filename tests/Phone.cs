@@ -48,7 +48,7 @@ namespace DalsaBex.Tests
             {
                 var result = OnUI(value);
                 if (!Equals(result, default(T))) return result;
-                Assert.True(watch.ElapsedMilliseconds < milliseconds, "timed out waiting; pool " + ThreadPool.ThreadCount + " threads, " + ThreadPool.PendingWorkItemCount + " pending");
+                Assert.True(watch.ElapsedMilliseconds < milliseconds, "timed out waiting");
                 Thread.Sleep(10);
             }
         }
