@@ -161,6 +161,20 @@ namespace DalsaBex.Example
             foreach (ISocial network in new ISocial[] { new Twitter(), new Facebook(), new BitLy() })
                 Console.WriteLine("003 {0}: authenticated {1}, can post {2}", network.Network, network.IsAuthenticated, network.CanPost);
 
+            // 003: the web-services stand-in, in-process, stands in for the networks; sign in to Twitter
+            // (its pages approve at once and show the PIN) and post through it.
+            var services = new WebServices.Services();
+            services.Install();
+            services.Keys["example-key"] = "example-secret";
+            var twitter = new Twitter { ApiKey = "example-key", ApiSecret = "example-secret" };
+            var done = new AutoResetEvent(false);
+            twitter.AuthenticationCompleted += (s, e) => { Console.WriteLine("003 Twitter signed in {0} as @{1}", e.Parameter1, twitter.Profile.DisplayName); done.Set(); };
+            twitter.PostCompleted += (s, e) => { Console.WriteLine("003 Twitter posted {0}: \"{1}\"", e.Parameter1, services.Posts.Last().Fields["status"]); done.Set(); };
+            twitter.Authenticate(new WebBrowser());
+            done.WaitOne(10000);
+            twitter.Post("Hello from the example");
+            done.WaitOne(10000);
+
             // 004: an HTML text becomes an element tree of text blocks, runs, links and images.
             var block = new HtmlTextBlock { Text = "<p>Hello <b>bold</b> world</p><a href=\"http://example.com/\">a link</a> for @dalsabex" };
             Console.WriteLine("004 built: {0}", Describe(block.Content));

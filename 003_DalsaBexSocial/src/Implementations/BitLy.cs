@@ -51,6 +51,8 @@ namespace DalsaBex.Social.Implementations
             {
                 var serializer = new DataContractJsonSerializer(typeof(BitLyResponse));
                 var response = serializer.ReadObject(stream) as BitLyResponse;
+                if (response.status_code != 200)
+                    throw new Exception(response.status_txt);
 
                 this.CompleteShortenUrl(true, response.data.url, null);
             }

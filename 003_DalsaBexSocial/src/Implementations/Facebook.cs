@@ -422,7 +422,7 @@ namespace DalsaBex.Social.Implementations
                      var response = serializer.ReadObject(respStrm) as FacebookPostResponse;
                      if (response != null && response.Error == null && !string.IsNullOrWhiteSpace(response.Id))
                      {
-                         CompleteComment(true, null);
+                         CompleteCheckIn(true, null);
                      }
                      else
                      {
@@ -438,7 +438,7 @@ namespace DalsaBex.Social.Implementations
                 // error handler
                 , (ex, state) =>
                 {
-                    CompleteComment(false, ex);
+                    CompleteCheckIn(false, ex);
                 }
                  // Invalid data items
                 , null
@@ -488,7 +488,7 @@ namespace DalsaBex.Social.Implementations
                     var response = serializer.ReadObject(respStrm) as FacebookPostResponse;
                     if (response != null && response.Error == null && !string.IsNullOrWhiteSpace(response.Id))
                     {
-                        CompleteComment(true, null);
+                        CompleteRepost(true, null);
                     }
                     else
                     {
@@ -504,7 +504,7 @@ namespace DalsaBex.Social.Implementations
                 // error handler
                 , (ex, state) =>
                 {
-                    CompleteComment(false, ex);
+                    CompleteRepost(false, ex);
                 }
                  // Invalid data items
                 , null
