@@ -174,8 +174,9 @@ namespace DalsaBex.Social.Implementations
             // The handler watches every page load and acts only when the page is the bare
             // authorize URL, which is where the PIN is shown.
             browser.LoadCompleted += BrowserNavigated;
-            // No token or secret has been stored yet, so this request is signed with the consumer
-            // secret alone.
+            // A new sign-in starts without the saved tokens, so this request is signed with the
+            // consumer secret alone.
+            Profile = null;
             var request = CreateRequest("POST", RequestUrl);
 
             request.BeginGetResponse((result) =>
