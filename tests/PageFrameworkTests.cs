@@ -49,6 +49,7 @@ namespace DalsaBex.Tests
                 var restored = Phone.Open<ListPage>();
                 Phone.WaitForLog(restored.Model, "complete True on UI");
                 Assert.Equal(Looks.Editing, restored.Model.CurrentState<Looks>());
+                Assert.Equal("Editing", Phone.OnUI(() => restored.CurrentVisualState));
                 Assert.True(Phone.OnUI(() => restored.ApplicationBar.IsVisible));
             }
             finally { ListPage.Restored = null; }
@@ -239,6 +240,9 @@ namespace DalsaBex.Tests
             Phone.WaitFor(() => Phone.Frame.Content == home && !home.Model.IsNavigatingHome);
             Assert.True(list.PageCancelled);
             Assert.DoesNotContain(list.Model.Log, entry => entry.StartsWith("load"));
+            // The home page that stopped going home is loaded in full on its next visit.
+            Phone.Open<SecondPage>().Model.GoBack();
+            Phone.WaitFor(() => home.PageLoadedCount == 2);
 
             var next = Phone.Open<SecondPage>();
             Phone.WaitForLog(next.Model, "complete True on UI");

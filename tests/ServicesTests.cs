@@ -38,13 +38,17 @@ namespace DalsaBex.Tests
         public static Exception Failure;
         public static bool Hang;
 
+        public bool Listened { get { return EchoCompleted != null; } }
+
         public EchoClient() : base(new CustomBinding(new TextMessageEncodingBindingElement()), new EndpointAddress("http://127.0.0.1/echo")) { }
 
         public event EventHandler<EchoCompletedEventArgs> EchoCompleted;
 
         public string Echo() { throw new NotSupportedException(); }
 
-        public void EchoAsync()
+        public void EchoAsync() { EchoAsync("echo"); }
+
+        public void EchoAsync(string text)
         {
             var call = Interlocked.Increment(ref Calls);
             MostActive = Math.Max(MostActive, Interlocked.Increment(ref Active));
@@ -53,7 +57,7 @@ namespace DalsaBex.Tests
             {
                 Thread.Sleep(30);
                 Interlocked.Decrement(ref Active);
-                EchoCompleted(this, new EchoCompletedEventArgs("echo " + call, Failure));
+                EchoCompleted(this, new EchoCompletedEventArgs(text + " " + call, Failure));
             });
         }
     }
@@ -191,6 +195,13 @@ namespace DalsaBex.Tests
             threads.ForEach(t => t.Join());
             Assert.Equal(3, results.Count);
             Assert.Equal(1, EchoClient.MostActive);
+
+            // The arguments written in the lambda are evaluated and passed; a failed call leaves no handler.
+            var client = new SyncClientBase<EchoClient, IEchoService>();
+            var symbols = new[] { "MSFT" };
+            Assert.StartsWith("MSFT ", client.Invoke<EchoCompletedEventArgs>(() => client.Proxy.EchoAsync(symbols[0])).Result);
+            Assert.ThrowsAny<Exception>(() => client.Invoke<EchoCompletedEventArgs>(() => client.Proxy.EchoAsync(symbols[1])));
+            Assert.False(client.Proxy.Listened);
 
             EchoClient.Failure = new TimeoutException("late");
             try

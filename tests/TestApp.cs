@@ -164,11 +164,16 @@ namespace DalsaBex.Tests
             DataContext = ((LocatorBase)Application.Current.Resources["Locator"]).CurrentViewModel<TViewModel>();
         }
 
-        public int ViewModelLoadedCount;
+        public int ViewModelLoadedCount, PageLoadedCount;
 
         protected override void OnViewModelLoaded()
         {
             ViewModelLoadedCount++;
+        }
+
+        protected override void OnPageLoaded()
+        {
+            PageLoadedCount++;
         }
 
         public TViewModel Model { get { return (TViewModel)DataContext; } }

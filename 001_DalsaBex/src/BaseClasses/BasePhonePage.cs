@@ -122,9 +122,9 @@ namespace DalsaBex.BaseClasses
             // its OnNavigatedTo method
             vm.ExecuteIfNotNull(() => vm.OnNavigatedTo(e, NavigationContext, State, IsFirstLoad));
 
-            if (pvm != null && pvm.IsNavigatingHome)
+            PageCancelled = pvm != null && pvm.IsNavigatingHome;
+            if (PageCancelled)
             {
-                PageCancelled = true;
                 ThreadPool.QueueUserWorkItem((obj) =>
                 {
                     pageHasLoaded.WaitOne();
@@ -179,6 +179,11 @@ namespace DalsaBex.BaseClasses
 
         public void RestoreControlStates(IDictionary<string, object> stateDictionary)
         {
+            // On the first load, put the page back into the visual states its view model saved.
+            var states = stateDictionary.SafeDictionaryValue<string, object, Dictionary<string, string>>("__VisualState__");
+            if (IsFirstLoad && states != null)
+                foreach (var state in states.Values)
+                    VisualStateManager.GoToState(this, state, false);
         }
         #endregion Overrides
 

@@ -7,6 +7,7 @@
  * signals the wait handle to release a blocked caller.
  */
 using System;
+using System.Linq;
 using System.Linq.Expressions;
 using System.ServiceModel;
 using System.ComponentModel;
@@ -97,15 +98,19 @@ namespace DalsaBex.BaseClasses
 
         // Add handler and invoke asynchronous method.
         completedEvent.AddEventHandler(this.Proxy, handler);
-        // Arguments written inside the lambda are never evaluated, and the method is invoked with
-        // an empty argument array, so the async method must take no parameters.
-        asyncMethodInfo.Invoke(this.Proxy, new object[] { });
+        try
+        {
+          // The arguments written inside the lambda are evaluated and passed to the async method.
+          asyncMethodInfo.Invoke(this.Proxy, callExpression.Arguments.Select(argument => Expression.Lambda(argument).Compile().DynamicInvoke()).ToArray());
 
-        // Wait for an result.
-        SyncClientBase<TClientBase, TServiceInterface>.DownloadWait.WaitOne();
-
-        // Unsubscribe the event (remove our handler).
-        completedEvent.RemoveEventHandler(proxy, handler);
+          // Wait for an result.
+          SyncClientBase<TClientBase, TServiceInterface>.DownloadWait.WaitOne();
+        }
+        finally
+        {
+          // Unsubscribe the event (remove our handler), also when the call failed.
+          completedEvent.RemoveEventHandler(proxy, handler);
+        }
 
 
             // Check for errors. A caller released by Dispose has no result.
