@@ -31,10 +31,13 @@ namespace WebServices
             if (withToken && (!oauth.ContainsKey("oauth_token") || !Tokens.TryGetValue(oauth["oauth_token"], out token) || !(valid ?? (t => t.Authorized))(token)))
                 return null;
 
-            var parameters = request.Query.Concat(oauth.Where(p => p.Key != "oauth_signature" && p.Key != "realm")).ToList();
+            // The oauth_ parameters count once, though a client may send them in the query and the header both.
+            var parameters = request.Query.Where(p => !oauth.ContainsKey(p.Key)).Concat(oauth.Where(p => p.Key != "oauth_signature" && p.Key != "realm")).ToList();
             var type = request.Header("Content-Type");
-            if (type == null || type.StartsWith("application/x-www-form-urlencoded"))
-                parameters.AddRange(Request.ParseForm(Encoding.UTF8.GetString(request.Body)));
+            var body = Encoding.UTF8.GetString(request.Body);
+            // A body sent with no type is read as a form unless it is XML (as LinkedIn's shares are).
+            if (type == null ? !body.StartsWith("<") : type.StartsWith("application/x-www-form-urlencoded"))
+                parameters.AddRange(Request.ParseForm(body));
             var text = string.Join("&", parameters.Select(p => new { Key = Encode(p.Key), Value = Encode(p.Value) })
                 .OrderBy(p => p.Key, StringComparer.Ordinal).ThenBy(p => p.Value, StringComparer.Ordinal).Select(p => p.Key + "=" + p.Value));
             var url = request.Url.Scheme + "://" + request.Url.Host.ToLowerInvariant() + request.Url.AbsolutePath;

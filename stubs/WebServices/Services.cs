@@ -72,6 +72,9 @@ namespace WebServices
             RegisterFacebook();
             RegisterTwitter();
             RegisterBitLy();
+            RegisterFlickr();
+            RegisterYouTube();
+            RegisterLinkedIn();
             listener = new TcpListener(IPAddress.Loopback, port);
             listener.Start();
             new Thread(Accept) { IsBackground = true }.Start();

@@ -308,22 +308,29 @@ namespace DalsaBex.Social.Implementations
             request.BeginGetResponse(result =>
             {
                 HttpWebRequest associatedRequest = result.AsyncState as HttpWebRequest;
-                using (WebResponse resp = associatedRequest.EndGetResponse(result))
+                try
                 {
-                    using (Stream stream = resp.GetResponseStream())
+                    using (WebResponse resp = associatedRequest.EndGetResponse(result))
                     {
-                        XElement responseElement = XElement.Load(stream);
-                        // Parse the response to extract the oauth_token and oauth_token_secret (which should be saved for future use)
-                        var accessToken = responseElement.Descendants("access_token").FirstOrDefault();
+                        using (Stream stream = resp.GetResponseStream())
+                        {
+                            XElement responseElement = XElement.Load(stream);
+                            // Parse the response to extract the oauth_token and oauth_token_secret (which should be saved for future use)
+                            var accessToken = responseElement.Descendants("access_token").FirstOrDefault();
 
-                        // These fields must be set before RetrieveProfile runs, because
-                        // CreateRequest reads them to add oauth_token and to build the signing
-                        // key.
-                        token = accessToken.Attribute(OAuthTokenKey).Value;
-                        tokenSecret = accessToken.Attribute(OAuthTokenSecretKey).Value;
-                        // Retrieve the user's profile
-                        RetrieveProfile();
+                            // These fields must be set before RetrieveProfile runs, because
+                            // CreateRequest reads them to add oauth_token and to build the signing
+                            // key.
+                            token = accessToken.Attribute(OAuthTokenKey).Value;
+                            tokenSecret = accessToken.Attribute(OAuthTokenSecretKey).Value;
+                            // Retrieve the user's profile
+                            RetrieveProfile();
+                        }
                     }
+                }
+                catch (Exception ex)
+                {
+                    CompleteAuthentication(false, ex);
                 }
             }, request);
         }
