@@ -50,6 +50,7 @@ namespace WebServices
         private readonly RSA hostKey = RSA.Create(2048);
         private readonly ConcurrentDictionary<string, X509Certificate2> hostCertificates = new ConcurrentDictionary<string, X509Certificate2>();
         private int lastId = 1000;
+        private readonly ConcurrentDictionary<string, Token> grants = new ConcurrentDictionary<string, Token>();
 
         /// <summary>The registered API keys (consumer keys, client ids) and their secrets.</summary>
         public readonly ConcurrentDictionary<string, string> Keys = new ConcurrentDictionary<string, string>();
@@ -72,6 +73,9 @@ namespace WebServices
             RegisterFacebook();
             RegisterTwitter();
             RegisterBitLy();
+            RegisterWindowsLive();
+            RegisterFourSquare();
+            RegisterGooglePlus();
             listener = new TcpListener(IPAddress.Loopback, port);
             listener.Start();
             new Thread(Accept) { IsBackground = true }.Start();
@@ -118,6 +122,31 @@ namespace WebServices
         {
             Token token;
             return value != null && Tokens.TryGetValue(value, out token) && token.Authorized ? token : null;
+        }
+
+        /// <summary>Issues an OAuth 2.0 code or refresh token (named by its grant type) that Redeem trades, once, for an access token.</summary>
+        public string Grant(string grantType, string key, Account account, string scope)
+        {
+            var grant = new Token { Value = Guid.NewGuid().ToString("N"), Key = key, Account = account, Scope = scope };
+            grants[grantType + " " + grant.Value] = grant;
+            return grant.Value;
+        }
+
+        /// <summary>Answers an OAuth 2.0 token request: its code or refresh token, granted to the client whose
+        /// registered id and secret it names, is traded for an access token and a new refresh token (JSON).</summary>
+        public Response Redeem(Dictionary<string, string> parameters)
+        {
+            string secret, grantType, value;
+            Token grant;
+            parameters.TryGetValue("grant_type", out grantType);
+            parameters.TryGetValue(grantType == "refresh_token" ? "refresh_token" : "code", out value);
+            if (!parameters.ContainsKey("client_id") || !Keys.TryGetValue(parameters["client_id"], out secret) || !parameters.ContainsKey("client_secret") || parameters["client_secret"] != secret)
+                return Response.Json(new { error = "invalid_client", error_description = "The client id or secret is not valid." }, 401);
+            if (!grants.TryRemove(grantType + " " + value, out grant) || grant.Key != parameters["client_id"])
+                return Response.Json(new { error = "invalid_grant", error_description = "The code or refresh token is not valid." }, 400);
+            var token = Issue(grant.Key, grant.Account, grant.Scope);
+            token.Authorized = true;
+            return Response.Json(new { access_token = token.Value, refresh_token = Grant("refresh_token", grant.Key, grant.Account, grant.Scope), token_type = "Bearer", expires_in = 3600, scope = grant.Scope });
         }
 
         public Post Record(string network, string kind, Token token, Dictionary<string, string> fields, byte[] file = null)

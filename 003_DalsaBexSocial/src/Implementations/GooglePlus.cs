@@ -51,6 +51,11 @@ namespace DalsaBex.Social.Implementations
             this.ErrorDescriptionKey = "error_description";
         }
 
+        protected override void BrowserNavigating(object sender, NavigatingEventArgs e)
+        {
+            // The approval page is read on Navigated, once it has loaded
+        }
+
         protected override void BrowserNavigated(object sender, NavigationEventArgs e)
         {
             if (e.Uri.AbsoluteUri.StartsWith(this.RedirectUrl))
@@ -76,6 +81,7 @@ namespace DalsaBex.Social.Implementations
                     this.Profile = new BaseProfile
                     {
                         AccessToken = authorizationCode,
+                        Permissions = this.Permissions,
                         LastRefreshed = DateTime.Now
                     };
                    
@@ -141,6 +147,7 @@ namespace DalsaBex.Social.Implementations
                                      {
                                          AccessToken = responseData.AccessToken,
                                          RefreshToken = responseData.RefreshToken,
+                                         Permissions = this.Permissions,
                                          LastRefreshed = DateTime.Now
                                      };
 

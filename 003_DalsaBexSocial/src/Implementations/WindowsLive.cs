@@ -82,6 +82,7 @@ namespace DalsaBex.Social.Implementations
                             {
                                 AccessToken = authorizationCode.AccessToken,
                                 RefreshToken = authorizationCode.RefreshToken,
+                                Permissions = this.Permissions,
                                 LastRefreshed = DateTime.Now
                             };
 
