@@ -157,7 +157,7 @@ namespace DalsaBex.Example
             Thread.Sleep(150);
             route.Stop();
 
-            // 003: the social networks, before anyone signs in.
+            // 003: the social networks as the app starts (signed in where an earlier run saved a profile).
             foreach (ISocial network in new ISocial[] { new Twitter(), new Facebook(), new BitLy() })
                 Console.WriteLine("003 {0}: authenticated {1}, can post {2}", network.Network, network.IsAuthenticated, network.CanPost);
 
@@ -166,6 +166,7 @@ namespace DalsaBex.Example
             var services = new WebServices.Services();
             services.Install();
             services.Keys["example-key"] = "example-secret";
+            new Twitter().Disconnect(); // an earlier run's saved profile holds a token of that run's stand-in
             var twitter = new Twitter { ApiKey = "example-key", ApiSecret = "example-secret" };
             var done = new AutoResetEvent(false);
             twitter.AuthenticationCompleted += (s, e) => { Console.WriteLine("003 Twitter signed in {0} as @{1}", e.Parameter1, twitter.Profile.DisplayName); done.Set(); };
@@ -179,9 +180,9 @@ namespace DalsaBex.Example
             var block = new HtmlTextBlock { Text = "<p>Hello <b>bold</b> world</p><a href=\"http://example.com/\">a link</a> for @dalsabex" };
             Console.WriteLine("004 built: {0}", Describe(block.Content));
 
-            // 005: a setting written and read back.
+            // 005: the setting kept from the run before (if any), then this run's written in its place.
+            Console.WriteLine("005 last run {0}", new ExampleSettings().LastRun ?? "never");
             new ExampleSettings { LastRun = DateTime.Now.ToString("s") };
-            Console.WriteLine("005 last run {0}", new ExampleSettings().LastRun);
 
             app.Exit();
         }

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO.IsolatedStorage;
 using System.Runtime.Serialization;
+using DalsaBex.Social;
+using DalsaBex.Social.BaseClasses;
 using Xunit;
 
 namespace DalsaBex.Tests
@@ -45,6 +47,8 @@ namespace DalsaBex.Tests
             public void ClearStamp() { ClearSetting(StampKey); }
             public bool Cache(object data) { return CacheToDisk(data, "settings-test.json"); }
             public T Load<T>() { return LoadFromDisk<T>("settings-test.json"); }
+            public void Put(string key, object value) { WriteSetting(key, value); }
+            public T Get<T>(string key) { return RetrieveSetting<T>(key); }
         }
 
         class ReaderStyleSettings : DalsaBex.Settings.ApplicationSettings
@@ -101,6 +105,33 @@ namespace DalsaBex.Tests
             Assert.Equal("root", reader.Load<Cached>().Name);
             Assert.True(reader.Cache(null));
             Assert.Null(reader.Load<Cached>());
+        }
+
+        [Fact]
+        public void SettingsSurviveARestart()
+        {
+            new CoreStyleSettings().ClearAllSettings();
+            var app = Phone.NewApp();
+            new ReaderStyleSettings { Name = "r" };
+            var stamp = DateTime.Now;
+            var id = Guid.NewGuid();
+            var core = new CoreStyleSettings { Name = "n", Count = 4, Stamp = stamp };
+            core.Put("id", id);
+            core.Put("list", new List<string> { "a", "b" });
+            core.Put("profile", new BaseProfile { AccessToken = "t", Id = "7", Permissions = SocialPermission.Profile });
+            app.Exit();
+
+            IsolatedStorageSettings.ApplicationSettings.Unload();
+            var fresh = new CoreStyleSettings();
+            Assert.Equal("r", new ReaderStyleSettings().Name);
+            Assert.Equal("n", fresh.Name);
+            Assert.Equal(4, fresh.Count);
+            Assert.Equal(stamp, fresh.Stamp);
+            Assert.Equal(id, fresh.Get<Guid>("id"));
+            Assert.Equal(new List<string> { "a", "b" }, fresh.Get<List<string>>("list"));
+            var profile = fresh.Get<ISocialProfile>("profile");
+            Assert.Equal("t 7 Profile", profile.AccessToken + " " + profile.Id + " " + profile.Permissions);
+            fresh.ClearAllSettings();
         }
     }
 }

@@ -3,6 +3,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.IsolatedStorage;
 using System.Windows.Media;
 using System.Windows.Resources;
 
@@ -48,7 +49,7 @@ namespace System.Windows
             });
         }
 
-        /// <summary>The host ends the app: its lifetime objects stop, on the UI thread.</summary>
+        /// <summary>The host ends the app: its lifetime objects stop, on the UI thread, and its settings are saved.</summary>
         public void Exit()
         {
             Deployment.Current.Dispatcher.Invoke(() =>
@@ -56,6 +57,7 @@ namespace System.Windows
                 foreach (var aware in Lifetime<IApplicationLifetimeAware>()) aware.Exiting();
                 foreach (var aware in Lifetime<IApplicationLifetimeAware>()) aware.Exited();
                 foreach (var service in Lifetime<IApplicationService>()) service.StopService();
+                IsolatedStorageSettings.ApplicationSettings.Save();
             });
         }
 
