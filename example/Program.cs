@@ -15,6 +15,8 @@ using DalsaBex.BaseClasses;
 using DalsaBex.Interfaces;
 using DalsaBex.Social;
 using DalsaBex.Social.Implementations;
+using DalsaBex.SocialReader;
+using DalsaBex.SocialReader.Lists;
 using DalsaBex.WindowsPhone.Controls;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
@@ -163,10 +165,9 @@ namespace DalsaBex.Example
 
             // 003: the web-services stand-in, in-process, stands in for the networks; sign in to Twitter
             // (its pages approve at once and show the PIN) and post through it.
-            var services = new WebServices.Services();
+            var services = new WebServices.Services(0, Path.Combine(AppContext.BaseDirectory, "Feeds"));
             services.Install();
             services.Keys["example-key"] = "example-secret";
-            new Twitter().Disconnect(); // an earlier run's saved profile holds a token of that run's stand-in
             var twitter = new Twitter { ApiKey = "example-key", ApiSecret = "example-secret" };
             var done = new AutoResetEvent(false);
             twitter.AuthenticationCompleted += (s, e) => { Console.WriteLine("003 Twitter signed in {0} as @{1}", e.Parameter1, twitter.Profile.DisplayName); done.Set(); };
@@ -183,6 +184,23 @@ namespace DalsaBex.Example
             // 005: the setting kept from the run before (if any), then this run's written in its place.
             Console.WriteLine("005 last run {0}", new ExampleSettings().LastRun ?? "never");
             new ExampleSettings { LastRun = DateTime.Now.ToString("s") };
+
+            // 006: the reader as an app configures it: a Twitter search on the web-services stand-in and
+            // two blogs from its folder, in two lists; one refresh, then the lists with their activities.
+            var configuration = new ReaderConfiguration { TrialModeLengthInDays = 7, Lists = new ActivityListFilter() };
+            configuration.Sources.Add(new SocialSource { Source = Source.Twitter, Name = "Search", Id = "example" });
+            configuration.Sources.Add(new SocialSource { Source = Source.RSS, Name = "RSS blog", Id = "http://blog.example.com/rss.xml" });
+            configuration.Sources.Add(new SocialSource { Source = Source.Atom, Name = "Atom blog", Id = "http://blog.example.com/atom.xml" });
+            ((ActivityListFilter)configuration.Lists).Filters.Add(new FilterBySource { ListName = "Social", Source = "Twitter" });
+            ((ActivityListFilter)configuration.Lists).Filters.Add(new FilterBySource { ListName = "Blogs", Sources = { "RSS", "Atom" } });
+            app.Resources["Configuration"] = configuration;
+            var repository = (IRepository)new ViewModelLocator { Configuration = configuration }.Repository;
+            repository.IsUpdatingChanged += (s, e) => { if (!repository.IsUpdating) done.Set(); };
+            repository.Refresh();
+            done.WaitOne(10000);
+            foreach (var list in repository.FilteredLists)
+                Console.WriteLine("006 list {0}: {1}", list.ListName, string.Join("; ", list.Activities.Select(a => a.SocialActivity.TimeStamp.ToString("yyyy-MM-dd") + " " + a.SocialActivity.Title)));
+            Console.WriteLine("006 in trial {0}, trial ends {1:yyyy-MM-dd}", repository.IsInTrialMode, repository.TrialExpiresOn);
 
             app.Exit();
         }

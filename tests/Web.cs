@@ -11,7 +11,7 @@ namespace DalsaBex.Tests
     {
         private static readonly Lazy<Services> services = new Lazy<Services>(() =>
         {
-            var started = new Services();
+            var started = new Services(0, "Feeds");
             started.Install();
             return started;
         });

@@ -8,8 +8,14 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows;
+using System.Net;
+using System.Text.RegularExpressions;
+using System.Xml.Linq;
+using DalsaBex.BaseClasses;
+using DalsaBex.Interfaces;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Marketplace;
+using Microsoft.Phone.Tasks;
 
 namespace DalsaBex
 {
@@ -147,6 +153,72 @@ namespace DalsaBex
         {
             return new LicenseInformation().IsTrial();
         }
+
+        /// <summary>
+        /// The name of the application's assembly (that of the Application object's class).
+        /// </summary>
+        public static string ApplicationTitle
+        {
+            get { return Application.Current.GetType().Assembly.GetName().Name; }
+        }
+
+        public static void DisplayInWebBrowser(string url)
+        {
+            new WebBrowserTask { URL = url }.Show();
+        }
         #endregion Application
+
+        #region View models
+        public static void Navigate(this ViewModelBase viewModel, Uri uri)
+        {
+            viewModel.Navigation.Navigate(uri);
+        }
+
+        /// <summary>
+        /// Navigates to the page of the assembly: "/Pages/Page" and "Assembly" give
+        /// "/Assembly;component/Pages/Page.xaml", with the parameters as its query.
+        /// </summary>
+        public static void Navigate(this ViewModelBase viewModel, string page, string assembly, params INavigationParameter[] parameters)
+        {
+            var query = string.Join("&", (parameters ?? new INavigationParameter[0]).Select(p => p.Key + "=" + HttpUtility.UrlEncode(p.Value)));
+            viewModel.Navigate(new Uri("/" + assembly + ";component" + page + ".xaml" + (query.Length > 0 ? "?" + query : ""), UriKind.Relative));
+        }
+
+        /// <summary>
+        /// Runs the action on the view model's UI thread.
+        /// </summary>
+        public static void BeginInvoke(this ViewModelBase viewModel, Action action)
+        {
+            viewModel.Dispatcher.BeginInvoke(action);
+        }
+        #endregion View models
+
+        #region XML and text
+        /// <summary>
+        /// The child element's value, or an empty string when the parent or the child is missing.
+        /// </summary>
+        public static string SafeElementValue(XElement parent, XName name)
+        {
+            var element = parent == null ? null : parent.Element(name);
+            return element == null ? string.Empty : element.Value;
+        }
+
+        /// <summary>
+        /// The attribute's value, or an empty string when the element or the attribute is missing.
+        /// </summary>
+        public static string SafeAttributeValue(XElement element, string name)
+        {
+            var attribute = element == null ? null : element.Attribute(name);
+            return attribute == null ? string.Empty : attribute.Value;
+        }
+
+        /// <summary>
+        /// The text without its markup tags.
+        /// </summary>
+        public static string StripMarkup(string text)
+        {
+            return Regex.Replace(text, "<[^>]*>", string.Empty);
+        }
+        #endregion XML and text
     }
 }

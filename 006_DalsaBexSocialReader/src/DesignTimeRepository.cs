@@ -132,6 +132,11 @@ filteredLists=new List<FilteredActivityList>();
             get { return false; }
         }
 
+        public bool IsInTrialPeriod
+        {
+            get { return false; }
+        }
+
         public bool IsInFullMode
         {
             get { return false; }

@@ -43,6 +43,8 @@ namespace DalsaBex.SocialReader
 
         bool IsInTrialMode { get;  }
 
+        bool IsInTrialPeriod { get; }
+
         bool IsInFullMode { get; }
 
 

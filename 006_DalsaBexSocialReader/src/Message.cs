@@ -14,6 +14,15 @@ namespace DalsaBex.SocialReader
 
 		[DataMember]
 		public string Url { get; set; }
+
+		[DataMember]
+		public string IconUrl { get; set; }
+
+		[DataMember]
+		public string Caption { get; set; }
+
+		[DataMember]
+		public string ImageUrl { get; set; }
 	}
 
 	[DataContract]

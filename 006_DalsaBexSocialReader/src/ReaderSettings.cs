@@ -42,6 +42,32 @@ namespace DalsaBex.SocialReader
 			}
 		}
 
+		/// <summary>
+		/// The source's link to older activities, as its feed gave it.
+		/// </summary>
+		public void WriteMoreLink(DalsaBex.SocialReader.SocialSource source, string link)
+		{
+			WriteSetting("MoreLink_" + source.Name, link);
+		}
+
+		public string RetrieveMoreLink(DalsaBex.SocialReader.SocialSource source)
+		{
+			return RetrieveSetting<string>("MoreLink_" + source.Name);
+		}
+
+		/// <summary>
+		/// The source's link to newer activities, as its feed gave it.
+		/// </summary>
+		public void WriteRefreshLink(DalsaBex.SocialReader.SocialSource source, string link)
+		{
+			WriteSetting("RefreshLink_" + source.Name, link);
+		}
+
+		public string RetrieveRefreshLink(DalsaBex.SocialReader.SocialSource source)
+		{
+			return RetrieveSetting<string>("RefreshLink_" + source.Name);
+		}
+
 		private const string ActivitiesFileName = "socialactivities_{0}.json";
 		public bool SaveActivities(DalsaBex.SocialReader.SocialActivity[] activities, DalsaBex.SocialReader.SocialSource source)
 		{

@@ -14,6 +14,6 @@ namespace DalsaBex.SocialReader
 
      public enum EnclosureOptions
      {
-         None,Image,Video
+         None,Image,Video,Link
      }
 }

@@ -26,6 +26,7 @@ namespace WebServices
             Route("GET", @"www\.facebook\.com/connect/login_success\.html", (request, match) => Response.Text("<html><body>Success</body></html>"));
             Route("GET", @"graph\.facebook\.com/me", (request, match) => Graph(request, null, token =>
                 Response.Json(new { id = token.Account.Id, name = token.Account.Name })));
+            Route("GET", @"graph\.facebook\.com/(\w+)/posts", (request, match) => FeedPage(request, match.Groups[1].Value));
             Route("POST", @"graph\.facebook\.com/me/feed", (request, match) => Graph(request, "publish_stream", token =>
                 Created(Record("Facebook", "post", token, request.Form))));
             Route("POST", @"graph\.facebook\.com/(\w+)/(comments|likes)", (request, match) => Graph(request, "publish_stream", token =>
@@ -46,6 +47,38 @@ namespace WebServices
                     ? request.Parts().Where(p => p.FileName != null).Select(p => p.Data).FirstOrDefault() : null;
                 return Created(Record("Facebook", match.Groups[2].Value.TrimEnd('s'), token, request.Form, file));
             }));
+        }
+
+        /// <summary>
+        /// The account's posts, newest first, a page at a time (since / until a post id, limit), with
+        /// the paging links to newer and older ones.
+        /// </summary>
+        private Response FeedPage(Request request, string accountId)
+        {
+            var query = request.Query;
+            var posts = Posts.Where(p => p.Network == "Facebook" && p.AccountId == accountId && new[] { "post", "link", "photo", "video" }.Contains(p.Kind))
+                .Where(p => !query.ContainsKey("since") || int.Parse(p.Id) > int.Parse(query["since"]))
+                .Where(p => !query.ContainsKey("until") || int.Parse(p.Id) <= int.Parse(query["until"]))
+                .OrderByDescending(p => int.Parse(p.Id)).Take(query.ContainsKey("limit") ? int.Parse(query["limit"]) : 25).ToList();
+            var url = "https://graph.facebook.com/" + accountId + "/posts";
+            System.Func<Post, string, string> field = (post, name) => post.Fields.ContainsKey(name) ? post.Fields[name] : null;
+            return Response.Json(new
+            {
+                data = posts.Select(p => new
+                {
+                    id = p.Id,
+                    name = field(p, "name"),
+                    message = field(p, "message"),
+                    type = p.Kind != "post" ? p.Kind : field(p, "link") != null ? "link" : "status",
+                    link = field(p, "link"),
+                    icon = "http://static.ak.fbcdn.net/rsrc.php/v1/" + p.Kind + ".gif",
+                    description = field(p, "description"),
+                    // External pictures come wrapped, as the Graph API sends them.
+                    picture = field(p, "picture") == null ? null : "https://external.ak.fbcdn.net/safe_image.php?w=90&url=" + WebUtility.UrlEncode(field(p, "picture")),
+                    created_time = p.Created.ToString("yyyy-MM-dd'T'HH:mm:ss'+0000'")
+                }),
+                paging = posts.Count == 0 ? null : new { previous = url + "?since=" + posts[0].Id, next = url + "?until=" + (int.Parse(posts[posts.Count - 1].Id) - 1) }
+            });
         }
 
         /// <summary>Answers a Graph call whose access token (query or form) is valid and grants the permission.</summary>

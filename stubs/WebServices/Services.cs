@@ -39,8 +39,10 @@ namespace WebServices
     public class Post
     {
         public string Id, Network, Kind, AccountId;
+        public Account Account;
         public Dictionary<string, string> Fields = new Dictionary<string, string>();
         public byte[] File;
+        public DateTime Created = DateTime.UtcNow;
     }
 
     public partial class Services : IDisposable
@@ -79,6 +81,7 @@ namespace WebServices
             RegisterWindowsLive();
             RegisterFourSquare();
             RegisterGooglePlus();
+            RegisterFiles();
             listener = new TcpListener(IPAddress.Loopback, port);
             listener.Start();
             new Thread(Accept) { IsBackground = true }.Start();
@@ -154,7 +157,7 @@ namespace WebServices
 
         public Post Record(string network, string kind, Token token, Dictionary<string, string> fields, byte[] file = null)
         {
-            var post = new Post { Id = NewId(), Network = network, Kind = kind, AccountId = token.Account.Id, Fields = fields, File = file };
+            var post = new Post { Id = NewId(), Network = network, Kind = kind, AccountId = token.Account.Id, Account = token.Account, Fields = fields, File = file };
             Posts.Enqueue(post);
             return post;
         }
@@ -233,6 +236,18 @@ namespace WebServices
         public void Dispose()
         {
             listener.Stop();
+        }
+
+        /// <summary>Serves any other GET from the file of the folder named by its host and path.</summary>
+        private void RegisterFiles()
+        {
+            Route("GET", @"([^/]+)/(.+)", (request, match) =>
+            {
+                var path = Path.Combine(Folder, match.Groups[1].Value, match.Groups[2].Value);
+                if (!File.Exists(path)) return Response.Text("Not found: " + request.Url, status: 404);
+                var type = path.EndsWith(".xml") || path.EndsWith(".rss") || path.EndsWith(".atom") ? "application/xml" : "application/octet-stream";
+                return new Response { ContentType = type, Body = File.ReadAllBytes(path) };
+            });
         }
 
         /// <summary>Runs the stand-in alone: PORT FOLDER (the folder of its feeds and files).</summary>

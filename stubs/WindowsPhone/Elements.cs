@@ -229,3 +229,17 @@ namespace System.Windows
         public static TextDecorationCollection Underline { get; } = new TextDecorationCollection();
     }
 }
+
+namespace System.Windows.Markup
+{
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class ContentPropertyAttribute : Attribute
+    {
+        public ContentPropertyAttribute(string name)
+        {
+            Name = name;
+        }
+
+        public string Name { get; private set; }
+    }
+}

@@ -139,9 +139,11 @@ namespace Microsoft.Phone.Marketplace
     /// <summary>The store's licence: this is never a bought copy, so it is always a trial.</summary>
     public sealed class LicenseInformation
     {
+        private static bool trial = true;
+
         public bool IsTrial()
         {
-            return true;
+            return trial;
         }
     }
 }

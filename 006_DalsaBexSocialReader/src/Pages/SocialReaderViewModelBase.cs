@@ -43,8 +43,8 @@ namespace DalsaBex.SocialReader.Pages
     public override bool IsInTrialMode { get { return Repository.IsInTrialMode; } }
 
 
-    public SocialReaderViewModelBase(TSocialRepository repository)
-      : base(repository)
+    public SocialReaderViewModelBase(TSocialRepository repository, IDispatcher dispatcher, INavigation navigation)
+      : base(repository, dispatcher, navigation)
     {
       Configuration = Application.Current.Resources["Configuration"] as ReaderConfiguration;
     }

@@ -22,7 +22,7 @@ namespace DalsaBex.SocialReader.Parsers
     /// pair's first string with its second, and parses again. It returns DateTime.MinValue if both
     /// attempts fail.
     /// </summary>
-    protected static DateTime SafeParse(string dateString)
+    protected internal static DateTime SafeParse(string dateString)
     {
       try
       {

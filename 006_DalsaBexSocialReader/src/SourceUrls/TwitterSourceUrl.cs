@@ -2,6 +2,8 @@
  * Picks the download address for a Twitter search source: a stored "more" or refresh link if one
  * exists, else a new Atom search built from the URL-encoded source Id.
  */
+using System.Net;
+
 namespace DalsaBex.SocialReader.SourceUrls
 {
 	public class TwitterSourceUrl : ISourceUrl

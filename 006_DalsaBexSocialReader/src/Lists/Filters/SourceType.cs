@@ -51,7 +51,7 @@ namespace DalsaBex.SocialReader.Lists.Filters
 
       if (Types != null && Types.Count > 0)
         foreach (var type in Types)
-          if (activity.FeedSource.Source == type)
+          if (string.Equals(activity.FeedSource.Source.ToString(), type, System.StringComparison.OrdinalIgnoreCase))
             return true;
 
       return false;

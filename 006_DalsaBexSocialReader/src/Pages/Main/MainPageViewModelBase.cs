@@ -12,7 +12,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using DalsaBex;
 using DalsaBex.BaseClasses;
-using DalsaBex.Drawing;
 using DalsaBex.Interfaces;
 using System.Collections.ObjectModel;
 using System.Windows;
@@ -22,8 +21,8 @@ namespace DalsaBex.SocialReader.Pages.Main
 {
 	public class MainPageViewModelBase : TypedViewModelBase<IRepository>, IApplicationBarViewModel, INotifyPropertyChanged
 	{
-		public MainPageViewModelBase(IRepository repository) :
-			base(repository)
+		public MainPageViewModelBase(IRepository repository, IDispatcher dispatcher, INavigation navigation) :
+			base(repository, dispatcher, navigation)
 		{
 			Configuration = Application.Current.Resources["Configuration"] as ReaderConfiguration;
 

@@ -58,8 +58,8 @@ namespace DalsaBex.SocialReader.Pages.Reader
 
         #region Constructor
 
-        public ReaderPageViewModelBase(IRepository repository)
-            : base(repository)
+        public ReaderPageViewModelBase(IRepository repository, IDispatcher dispatcher, INavigation navigation)
+            : base(repository, dispatcher, navigation)
         {
             Configuration = Application.Current.Resources["Configuration"] as ReaderConfiguration;
             if (IsInDesignMode)
@@ -72,9 +72,10 @@ namespace DalsaBex.SocialReader.Pages.Reader
 
         #region Public Methods
 
-        public override void PageNavigated(IDictionary<string, string> query)
+        public override void OnNavigatedTo(NavigationEventArgs navigationEventArgs, NavigationContext context, IDictionary<string, object> state, bool firstLoad)
         {
-            base.PageNavigated(query);
+            base.OnNavigatedTo(navigationEventArgs, context, state, firstLoad);
+            var query = context.QueryString;
             try
             {
                 navigationSource = Utilities.EnumParse<Source>(query["source"], true);
@@ -87,9 +88,9 @@ namespace DalsaBex.SocialReader.Pages.Reader
             }
         }
 
-        public override void PageNavigating(NavigatingCancelEventArgs cancelArgs)
+        public override void OnNavigatingFrom(NavigatingCancelEventArgs cancelArgs, IDictionary<string, object> state)
         {
-            base.PageNavigating(cancelArgs);
+            base.OnNavigatingFrom(cancelArgs, state);
             if (!cancelArgs.Cancel)
             {
                 ApplicationBarVisibility = Visibility.Collapsed;
@@ -730,9 +731,9 @@ namespace DalsaBex.SocialReader.Pages.Reader
 
         #region overrides
 
-        public override void BackKeyHandler(CancelEventArgs e)
+        public override void OnBackKeyPress(CancelEventArgs e)
         {
-            base.BackKeyHandler(e);
+            base.OnBackKeyPress(e);
             if (ShareVisibility == Visibility.Visible)
             {
                 e.Cancel = true;

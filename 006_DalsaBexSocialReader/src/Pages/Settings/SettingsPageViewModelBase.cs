@@ -25,8 +25,8 @@ namespace DalsaBex.SocialReader.Pages.Settings
 
 		protected ReaderConfiguration Configuration { get; private set; }
 
-		public SettingsPageViewModelBase(IRepository repository) :
-			base(repository)
+		public SettingsPageViewModelBase(IRepository repository, IDispatcher dispatcher, INavigation navigation) :
+			base(repository, dispatcher, navigation)
 		{
 			Configuration = Application.Current.Resources["Configuration"] as ReaderConfiguration;
 		}
