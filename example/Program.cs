@@ -87,6 +87,27 @@ namespace DalsaBex.Example
         }
     }
 
+    // The reader app's reader page, with the application bar that the reader's view model switches.
+    public class ReaderPage : BasePhonePage
+    {
+        public ReaderPage()
+        {
+            ApplicationBar = new ApplicationBar();
+            foreach (var text in new[] { "previous", "next", "comment", "share", "email", "tweet", "retweet", "reply", "reply all", "ok", "cancel" })
+                ApplicationBar.Buttons.Add(new ApplicationBarIconButton { Text = text });
+            DataContext = ((LocatorBase)Application.Current.Resources["Locator"]).CurrentViewModel<ExampleReaderViewModel>();
+        }
+
+        public ExampleReaderViewModel Model { get { return (ExampleReaderViewModel)DataContext; } }
+    }
+
+    public class ExampleReaderViewModel : DalsaBex.SocialReader.Pages.Reader.ReaderPageViewModelBase
+    {
+        public ExampleReaderViewModel(IRepository repository, IDispatcher dispatcher, INavigation navigation) : base(repository, dispatcher, navigation) { }
+
+        protected override void ShowApplicationBar() { ApplicationBarVisibility = Visibility.Visible; }
+    }
+
     public class Item
     {
         public string Id { get; set; }
@@ -187,20 +208,39 @@ namespace DalsaBex.Example
 
             // 006: the reader as an app configures it: a Twitter search on the web-services stand-in and
             // two blogs from its folder, in two lists; one refresh, then the lists with their activities.
-            var configuration = new ReaderConfiguration { TrialModeLengthInDays = 7, Lists = new ActivityListFilter() };
+            services.Keys["example-bitly-key"] = "example";
+            var configuration = new ReaderConfiguration { TrialModeLengthInDays = 7, Lists = new ActivityListFilter(), TwitterApiKey = "example-key",
+                TwitterSecret = "example-secret", BitLyApiKey = "example-bitly-key", BitLyUserName = "example" };
             configuration.Sources.Add(new SocialSource { Source = Source.Twitter, Name = "Search", Id = "example" });
             configuration.Sources.Add(new SocialSource { Source = Source.RSS, Name = "RSS blog", Id = "http://blog.example.com/rss.xml" });
             configuration.Sources.Add(new SocialSource { Source = Source.Atom, Name = "Atom blog", Id = "http://blog.example.com/atom.xml" });
             ((ActivityListFilter)configuration.Lists).Filters.Add(new FilterBySource { ListName = "Social", Source = "Twitter" });
             ((ActivityListFilter)configuration.Lists).Filters.Add(new FilterBySource { ListName = "Blogs", Sources = { "RSS", "Atom" } });
             app.Resources["Configuration"] = configuration;
-            var repository = (IRepository)new ViewModelLocator { Configuration = configuration }.Repository;
+            var locator = new ViewModelLocator { Configuration = configuration };
+            app.Resources["Locator"] = locator;
+            var repository = (IRepository)locator.Repository;
             repository.IsUpdatingChanged += (s, e) => { if (!repository.IsUpdating) done.Set(); };
             repository.Refresh();
             done.WaitOne(10000);
             foreach (var list in repository.FilteredLists)
                 Console.WriteLine("006 list {0}: {1}", list.ListName, string.Join("; ", list.Activities.Select(a => a.SocialActivity.TimeStamp.ToString("yyyy-MM-dd") + " " + a.SocialActivity.Title)));
             Console.WriteLine("006 in trial {0}, trial ends {1:yyyy-MM-dd}", repository.IsInTrialMode, repository.TrialExpiresOn);
+
+            // 006: open the first blog post in the reader (its link shortened through bit.ly), then tweet about it: with
+            // no Twitter account stored (the stand-in's tokens last one run), the reader signs in first.
+            DalsaBex.Security.SecuritySettings.Instance.TwitterUserInfo = null;
+            var first = repository.FilteredLists[1].Activities[0].SocialActivity;
+            frame.Navigate(new Uri("/Pages/Reader/ReaderPage.xaml?source=" + first.FeedSource.Source + "&id=" + Uri.EscapeDataString(first.Id) + "&list=1", UriKind.Relative));
+            var readerPage = WaitFor(() => frame.Content as ReaderPage);
+            WaitFor(() => readerPage.Model.Activity != null && readerPage.Model.Activity.SocialActivity.HasShortenedUrl ? readerPage : null);
+            Console.WriteLine("006 reading \"{0}\" ({1}); bar: [{2}]", first.Title, first.ShortenedUrl, Bar(readerPage));
+            Deployment.Current.Dispatcher.BeginInvoke(readerPage.Model.Tweet);
+            WaitFor(() => DalsaBex.Security.SecuritySettings.Instance.TwitterUserInfo != null && frame.Content == readerPage ? readerPage : null);
+            Deployment.Current.Dispatcher.BeginInvoke(() => { readerPage.Model.Tweet(); readerPage.Model.TextToPost += "is worth a read"; readerPage.Model.Post(); });
+            WaitFor(() => MessageBox.Shown.Count > 0 ? MessageBox.Shown : null);
+            Console.WriteLine("006 signed in as @{0}; {1} The stand-in holds \"{2}\"", DalsaBex.Security.SecuritySettings.Instance.TwitterUserInfo.ScreenName,
+                MessageBox.Shown.Last(), services.Posts.Last().Fields["status"]);
 
             app.Exit();
         }

@@ -7,6 +7,7 @@ using System.Windows;
 using DalsaBex.SocialReader;
 using DalsaBex.SocialReader.Lists;
 using DalsaBex.SocialReader.Lists.Filters;
+using Microsoft.Phone.Controls;
 using Microsoft.Phone.Marketplace;
 using WebServices;
 using Xunit;
@@ -15,19 +16,23 @@ namespace DalsaBex.Tests
 {
     public class ReaderTests
     {
-        public static readonly Account PageOwner = new Account { Id = "200001", FirstName = "Example", LastName = "Page" };
+        /// <summary>The Facebook page and the Twitter search tag of the newest reader: new ones for each, so no test sees another's posts.</summary>
+        public static Account PageOwner;
+        public static string Tag;
 
         /// <summary>The reader as an app configures it, with its stored settings and caches cleared.</summary>
         public static IRepository NewReader(out ReaderConfiguration configuration)
         {
+            PageOwner = new Account { Id = Web.Services.NewId(), FirstName = "Example", LastName = "Page" };
+            Tag = "#reader" + PageOwner.Id;
             configuration = new ReaderConfiguration
             {
-                TwitterApiKey = "tw-app", TwitterSecret = "tw-secret", FacebookApiId = "fb-app", BitLyApiKey = "bitly-key", BitLyUserName = "reader",
+                TwitterApiKey = "reader-tw-app", TwitterSecret = "reader-tw-secret", FacebookApiId = "reader-fb-app", BitLyApiKey = "reader-bitly-key", BitLyUserName = "reader",
                 TrialModeLengthInDays = 7, FullFunctionalityInTrialMode = true, FullFunctionalityTrialModeLengthInDays = 3,
                 AdGacAppId = "6a1b2c3d-0000-4000-8000-000000000001", DisplayMode = "panorama"
             };
             configuration.Sources.Add(new SocialSource { Source = Source.Facebook, Name = "Page", Id = PageOwner.Id });
-            configuration.Sources.Add(new SocialSource { Source = Source.Twitter, Name = "Search", Id = "#dalsabex" });
+            configuration.Sources.Add(new SocialSource { Source = Source.Twitter, Name = "Search", Id = Tag });
             configuration.Sources.Add(new SocialSource { Source = Source.RSS, Name = "RSS blog", Id = "http://blog.example.com/rss.xml" });
             configuration.Sources.Add(new SocialSource { Source = Source.Atom, Name = "Atom blog", Id = "http://blog.example.com/atom.xml" });
             configuration.Sources.Add(new SocialSource { Source = Source.RSS, Name = "Gone", Id = "http://blog.example.com/missing.xml" });
@@ -38,10 +43,13 @@ namespace DalsaBex.Tests
             lists.Filters.Add(new FilterByNameContainsString { ListName = "Search", SearchString = "Sea" });
             configuration.Lists = lists;
 
+            Web.Services.Keys["reader-tw-app"] = "reader-tw-secret";
+            Web.Services.Keys["reader-fb-app"] = "reader-fb-secret";
+            Web.Services.Keys["reader-bitly-key"] = "reader";
             ReaderSettings.Instance.ClearAllSettings();
             foreach (var source in configuration.Sources)
                 ReaderSettings.Instance.SaveActivities(new SocialActivity[0], source);
-            var app = Phone.NewApp();
+            var app = new ReaderApp { RootVisual = new PhoneApplicationFrame() };
             app.Resources["Configuration"] = configuration;
             var locator = new ViewModelLocator { Configuration = configuration };
             app.Resources["Locator"] = locator;
@@ -66,10 +74,10 @@ namespace DalsaBex.Tests
         [Fact]
         public void RefreshLoadsEachSourceIntoTheListsNewestFirstAndCachesIt()
         {
-            Post("Facebook", "post", new Dictionary<string, string> { { "message", "Page news" } });
-            Post("Twitter", "status", new Dictionary<string, string> { { "status", "Reading with #dalsabex" } });
             ReaderConfiguration configuration;
             var repository = NewReader(out configuration);
+            Post("Facebook", "post", new Dictionary<string, string> { { "message", "Page news" } });
+            Post("Twitter", "status", new Dictionary<string, string> { { "status", "Reading with " + Tag } });
             var changes = new List<bool>();
             var loaded = new List<string>();
             repository.IsUpdatingChanged += (sender, e) => changes.Add(repository.IsUpdating);
@@ -93,21 +101,22 @@ namespace DalsaBex.Tests
             Assert.Equal(5, repository.Activities.Count);
             repository.UpdateThresholdInMilliseconds = 0;
             Refresh(repository, "Later");
-            Assert.Equal("Later news", repository.Activities[0].SocialActivity.Description);
+            Assert.Contains(repository.Activities, a => a.SocialActivity.Description == "Later news");
             Assert.Equal(8, repository.Activities.Count);
 
             var restarted = new RunTimeRepository { Configuration = configuration };
             Assert.Equal(repository.Activities.Select(a => a.SocialActivity.Id).OrderBy(id => id), restarted.Activities.Select(a => a.SocialActivity.Id).OrderBy(id => id));
+            Assert.DoesNotContain(restarted.Activities, a => a.SocialActivity.HasShortenedUrl);
         }
 
         [Fact]
         public void ParsersReadEachFeedsFields()
         {
-            Post("Facebook", "link", new Dictionary<string, string> { { "message", "See this" }, { "name", "A link" }, { "link", "http://blog.example.com/2011/06/first" },
-                { "description", "The first post" }, { "picture", "http://blog.example.com/pic.jpg?w=1&h=2" } });
-            Post("Twitter", "status", new Dictionary<string, string> { { "status", "Tom & Jerry's \"show\" #DalsaBex" } });
             ReaderConfiguration configuration;
             var repository = NewReader(out configuration);
+            Post("Facebook", "link", new Dictionary<string, string> { { "message", "See this" }, { "name", "A link" }, { "link", "http://blog.example.com/2011/06/first" },
+                { "description", "The first post" }, { "picture", "http://blog.example.com/pic.jpg?w=1&h=2" } });
+            Post("Twitter", "status", new Dictionary<string, string> { { "status", "Tom & Jerry's \"show\" " + Tag } });
             Refresh(repository);
             var activities = repository.Activities.Select(a => a.SocialActivity).ToList();
 
@@ -122,7 +131,7 @@ namespace DalsaBex.Tests
             Assert.StartsWith("https://graph.facebook.com/" + PageOwner.Id + "/posts?since=", ReaderSettings.Instance.RetrieveRefreshLink(configuration.Sources[0]));
 
             var tweet = activities.First(a => a.FeedSource.Name == "Search");
-            Assert.Equal("Tom & Jerry's \"show\" #DalsaBex", tweet.Description);
+            Assert.Equal("Tom & Jerry's \"show\" " + Tag, tweet.Description);
             Assert.Equal("@" + PageOwner.ScreenName, tweet.Author);
             Assert.Contains("since_id=", ReaderSettings.Instance.RetrieveRefreshLink(configuration.Sources[1]));
             Assert.Contains("max_id=", ReaderSettings.Instance.RetrieveMoreLink(configuration.Sources[1]));

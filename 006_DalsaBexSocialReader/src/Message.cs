@@ -136,7 +136,7 @@ namespace DalsaBex.SocialReader
 
 		public bool HasShortenedUrl
 		{
-			get { return !string.IsNullOrEmpty(shortenedUrl); }
+			get { return !string.IsNullOrEmpty(shortenedUrl) && shortenedUrl != Url; }
 		}
 
 		[DataMember]

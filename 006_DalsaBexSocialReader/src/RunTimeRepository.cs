@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
+using DalsaBex.Security;
 using DalsaBex.SocialReader.Lists;
 using DalsaBex.SocialReader.Parsers;
 using DalsaBex.SocialReader.SourceUrls;
@@ -42,6 +43,7 @@ namespace DalsaBex.SocialReader
         private readonly ObservableCollection<ISocialActivityWrapper> activities = new ObservableCollection<ISocialActivityWrapper>();
         private readonly List<FilteredActivityList> filteredLists = new List<FilteredActivityList>();
         private readonly Dictionary<string, DateTime> lastDownloaded = new Dictionary<string, DateTime>();
+        private ReaderConfiguration configuration;
         private bool cacheLoaded;
         private int pending;
 
@@ -51,7 +53,25 @@ namespace DalsaBex.SocialReader
             UpdateThresholdInMilliseconds = 60000;
         }
 
-        public ReaderConfiguration Configuration { get; set; }
+        /// <summary>
+        /// The reader's configuration; its Twitter, Facebook and bit.ly keys are handed to the
+        /// security part, whose sign-in pages and helpers use them.
+        /// </summary>
+        public ReaderConfiguration Configuration
+        {
+            get { return configuration; }
+            set
+            {
+                configuration = value;
+                if (value == null)
+                    return;
+                SecuritySettings.Instance.TwitterApiKey = value.TwitterApiKey;
+                SecuritySettings.Instance.TwitterSecret = value.TwitterSecret;
+                SecuritySettings.Instance.FacebookApiId = value.FacebookApiId;
+                SecuritySettings.Instance.BitLyUserName = value.BitLyUserName;
+                SecuritySettings.Instance.BitLyApiKey = value.BitLyApiKey;
+            }
+        }
 
         public int MaximumActivitiesToCache { get; set; }
 

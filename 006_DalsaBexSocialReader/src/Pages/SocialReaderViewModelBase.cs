@@ -27,19 +27,6 @@ namespace DalsaBex.SocialReader.Pages
       }
     }
 
-    public Visibility ApplicationBarVisibility
-    {
-      get { return applicationBarVisibility; }
-      set
-      {
-        if (ApplicationBarVisibility == value)
-          return;
-
-        applicationBarVisibility = value;
-        RaisePropertyChanged(() => ApplicationBarVisibility);
-      }
-    }
-
     public override bool IsInTrialMode { get { return Repository.IsInTrialMode; } }
 
 
@@ -47,12 +34,12 @@ namespace DalsaBex.SocialReader.Pages
       : base(repository, dispatcher, navigation)
     {
       Configuration = Application.Current.Resources["Configuration"] as ReaderConfiguration;
+      ApplicationBarVisibility = Visibility.Collapsed;
     }
 
 
     #region Implementation of IApplicationBarViewModel
 
-    private Visibility applicationBarVisibility = Visibility.Collapsed;
 
     public event EventHandler<ParameterEventArgs<string>> HideApplicationBarItemByName;
     public event EventHandler<ParameterEventArgs<string>> ShowApplicationBarItemByName;

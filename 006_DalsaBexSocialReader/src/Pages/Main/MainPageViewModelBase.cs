@@ -153,20 +153,6 @@ namespace DalsaBex.SocialReader.Pages.Main
 			this.Navigate(new Uri("/Pages/About/AboutPage.xaml", UriKind.RelativeOrAbsolute));
 		}
 
-		private Visibility applicationBarVisibility;
-		public Visibility ApplicationBarVisibility
-		{
-			get { return applicationBarVisibility; }
-			set
-			{
-				if (ApplicationBarVisibility == value)
-					return;
-
-				applicationBarVisibility = value;
-				RaisePropertyChanged(() => ApplicationBarVisibility);
-			}
-		}
-
 		#region IApplicationBarViewModel
 		public event EventHandler<ParameterEventArgs<string>> HideApplicationBarItemByName;
 		public event EventHandler<ParameterEventArgs<string>> ShowApplicationBarItemByName;

@@ -50,7 +50,6 @@ namespace DalsaBex.SocialReader.Pages.Reader
         private int _CharactersRemaining = 140;
         private Visibility _ShareVisibility = Visibility.Collapsed;
         private string _TextToPost;
-        private Visibility _ApplicationBarVisibility = Visibility.Collapsed;
 
         #endregion
 
@@ -62,6 +61,7 @@ namespace DalsaBex.SocialReader.Pages.Reader
             : base(repository, dispatcher, navigation)
         {
             Configuration = Application.Current.Resources["Configuration"] as ReaderConfiguration;
+            ApplicationBarVisibility = Visibility.Collapsed;
             if (IsInDesignMode)
             {
                 Activity = Repository.Activities.FirstOrDefault(act => act.SocialActivity.FeedSource.Source == Source.RSS);
@@ -126,7 +126,6 @@ namespace DalsaBex.SocialReader.Pages.Reader
                 if (navActivity != null)
                 {
                     navigationActivity = navActivity;
-                    ShortenActivityUrl();
                 }
             }
         }
@@ -343,6 +342,7 @@ namespace DalsaBex.SocialReader.Pages.Reader
             }
             ShowApplicationBar();
             Activity = navigationActivity;
+            ShortenActivityUrl();
         }
 
         protected virtual void ShowApplicationBar()
@@ -371,6 +371,7 @@ namespace DalsaBex.SocialReader.Pages.Reader
             switch (Activity.SocialActivity.FeedSource.Source)
             {
                 case Source.RSS:
+                case Source.Atom:
                     DoFacebookAction(() => Utilities.SafeRaise(ShowApplicationBarItemByName, this, (ParameterEventArgs<string>)"share"));
                     Utilities.SafeRaise(ShowApplicationBarItemByName, this, (ParameterEventArgs<string>)"email");
                     DoTwitterAction(() => Utilities.SafeRaise(ShowApplicationBarItemByName, this, (ParameterEventArgs<string>)"tweet"));
@@ -686,16 +687,6 @@ namespace DalsaBex.SocialReader.Pages.Reader
         #region Events
 
         #region Bar
-
-        public Visibility ApplicationBarVisibility
-        {
-            get { return _ApplicationBarVisibility; }
-            set
-            {
-                _ApplicationBarVisibility = value;
-                RaisePropertyChanged(() => ApplicationBarVisibility);
-            }
-        }
 
         public event EventHandler<ParameterEventArgs<string>> HideApplicationBarItemByName;
         public event EventHandler<ParameterEventArgs<string>> ShowApplicationBarItemByName;
