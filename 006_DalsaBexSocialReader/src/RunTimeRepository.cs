@@ -9,6 +9,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Threading;
 using System.Windows;
 using DalsaBex.Security;
 using DalsaBex.SocialReader.Lists;
@@ -139,7 +140,8 @@ namespace DalsaBex.SocialReader
 
         private void Downloaded()
         {
-            if (--pending == 0)
+            // Refresh itself and the sources' answers (on the UI thread) count down from two threads.
+            if (Interlocked.Decrement(ref pending) == 0)
                 SetUpdating(false);
         }
 
