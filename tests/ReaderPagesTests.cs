@@ -143,6 +143,7 @@ namespace DalsaBex.Tests
             Assert.Equal("http://twitter.com/@" + ReaderTests.PageOwner.ScreenName, WebBrowserTask.Shown.URL);
             Do(model.Email);
             Assert.Contains(tweet.SocialActivity.ShortenedUrl, EmailComposeTask.Shown.Body);
+            Assert.Equal("Shared: " + tweet.SocialActivity.Title, EmailComposeTask.Shown.Subject);
             Do(index > 0 ? (Action)model.Previous : model.Next);
             Assert.Same(list[index > 0 ? index - 1 : index + 1], model.Activity);
         }

@@ -182,6 +182,11 @@ namespace DalsaBex.Tests
             configuration.TrialModeLengthInDays = 0;
             Assert.False(repository.IsInTrialPeriod);
             Assert.Equal(new[] { Visibility.Collapsed, Visibility.Visible }, new[] { repository.LimitedFunctionalityVisibility, repository.TrialPeriodOverVisibility });
+            // Full functionality lies inside the trial period, however long it is configured.
+            configuration.FullFunctionalityInTrialMode = true;
+            configuration.FullFunctionalityTrialModeLengthInDays = 30;
+            Assert.False(repository.IsInFullFunctionalityTrialMode || repository.IsInFullMode);
+            Assert.Equal(new[] { Visibility.Collapsed, Visibility.Visible }, new[] { repository.FullFunctionalityVisibility, repository.TrialPeriodOverVisibility });
             configuration.TwitterSecret = null;
             Assert.False(repository.TwitterEnabled);
 

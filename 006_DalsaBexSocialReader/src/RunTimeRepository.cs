@@ -238,7 +238,7 @@ namespace DalsaBex.SocialReader
 
         public bool IsInFullFunctionalityTrialMode
         {
-            get { return IsInTrialMode && Configuration.FullFunctionalityInTrialMode && DateTime.Now < FullFunctionalityTrialExpiresOn; }
+            get { return IsInTrialPeriod && Configuration.FullFunctionalityInTrialMode && DateTime.Now < FullFunctionalityTrialExpiresOn; }
         }
 
         public bool IsInFullMode

@@ -9,7 +9,12 @@ namespace DalsaBex.Security
 {
     public class SecuritySettings : ApplicationSettings
     {
-        public static readonly SecuritySettings Instance = new SecuritySettings();
+        static SecuritySettings()
+        {
+            Instance = new SecuritySettings();
+        }
+
+        public static SecuritySettings Instance { get; private set; }
 
         public TwitterUserInfo TwitterUserInfo
         {

@@ -711,7 +711,7 @@ namespace DalsaBex.SocialReader.Pages.Reader
             PostAction = PostType.Email;
             new EmailComposeTask
             {
-                Subject = "Shared: " + (!string.IsNullOrEmpty(Activity.SocialActivity.Title) ? ": " + Activity.SocialActivity.Title : ""),
+                Subject = "Shared" + (!string.IsNullOrEmpty(Activity.SocialActivity.Title) ? ": " + Activity.SocialActivity.Title : ""),
                 Body = Activity.SocialActivity.FeedSource.Source + " post (" + Activity.SocialActivity.ShortenedUrl + ")\r\n\r\n"
             }.Show();
         }
