@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using DalsaBex.Social;
 using DalsaBex.Social.Implementations;
-using Microsoft.Phone.Controls;
 using Xunit;
 
 namespace DalsaBex.Tests
@@ -16,7 +15,7 @@ namespace DalsaBex.Tests
             services.Keys["wl-app"] = "wl-secret";
             new WindowsLive().Disconnect();
             var live = new WindowsLive { ApiKey = "wl-app", ApiSecret = "wl-secret", Permissions = SocialPermission.Profile | SocialPermission.Post };
-            var signedIn = Web.Completed<DualParameterEventArgs<bool, Exception>>(h => live.AuthenticationCompleted += h, () => live.Authenticate(new WebBrowser()));
+            var signedIn = Web.SignIn(live);
             Assert.True(signedIn.Parameter1, "" + signedIn.Parameter2);
             Assert.Equal(services.User.Id, live.Profile.Id);
             Assert.Equal(services.User.Name, new WindowsLive().Profile.DisplayName);
@@ -43,7 +42,7 @@ namespace DalsaBex.Tests
             services.Keys["4sq-app"] = "4sq-secret";
             new FourSquare().Disconnect();
             var foursquare = new FourSquare { ApiKey = "4sq-app", ApiSecret = "4sq-secret", Permissions = SocialPermission.Profile };
-            var signedIn = Web.Completed<DualParameterEventArgs<bool, Exception>>(h => foursquare.AuthenticationCompleted += h, () => foursquare.Authenticate(new WebBrowser()));
+            var signedIn = Web.SignIn(foursquare);
             Assert.True(signedIn.Parameter1, "" + signedIn.Parameter2);
             Assert.Equal(services.User.Id, foursquare.Profile.Id);
             Assert.Equal(services.User.Name, new FourSquare().Profile.DisplayName);
@@ -51,7 +50,7 @@ namespace DalsaBex.Tests
             Assert.Null(new FourSquare().Profile);
 
             var stranger = new FourSquare { ApiKey = "unknown" };
-            var refused = Web.Completed<DualParameterEventArgs<bool, Exception>>(h => stranger.AuthenticationCompleted += h, () => stranger.Authenticate(new WebBrowser()));
+            var refused = Web.SignIn(stranger);
             Assert.False(refused.Parameter1);
             Assert.Equal("invalid_client", refused.Parameter2.Message);
         }
@@ -63,7 +62,7 @@ namespace DalsaBex.Tests
             services.Keys["gp-app"] = "gp-secret";
             new GooglePlus().Disconnect();
             var google = new GooglePlus { ApiKey = "gp-app", ApiSecret = "gp-secret", Permissions = SocialPermission.Profile };
-            var signedIn = Web.Completed<DualParameterEventArgs<bool, Exception>>(h => google.AuthenticationCompleted += h, () => google.Authenticate(new WebBrowser()));
+            var signedIn = Web.SignIn(google);
             Assert.True(signedIn.Parameter1, "" + signedIn.Parameter2);
             Assert.Equal(services.User.Id, google.Profile.Id);
             Assert.Equal(services.User.Name, new GooglePlus().Profile.DisplayName);

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using DalsaBex.Social;
 using DalsaBex.Social.Implementations;
-using Microsoft.Phone.Controls;
 using Xunit;
 
 namespace DalsaBex.Tests
@@ -16,7 +15,7 @@ namespace DalsaBex.Tests
             services.Keys["fl-app"] = "fl-secret";
             new Flickr().Disconnect();
             var flickr = new Flickr { ApiKey = "fl-app", ApiSecret = "fl-secret", AdditionalParameter = "http://www.flickr.com/auth-fl-app" };
-            var signedIn = Web.Completed<DualParameterEventArgs<bool, Exception>>(h => flickr.AuthenticationCompleted += h, () => flickr.Authenticate(new WebBrowser()));
+            var signedIn = Web.SignIn(flickr);
             Assert.True(signedIn.Parameter1, "" + signedIn.Parameter2);
             var saved = new Flickr().Profile;
             Assert.Equal(services.User.Id, saved.Id);
@@ -26,7 +25,7 @@ namespace DalsaBex.Tests
             Assert.Null(new Flickr().Profile);
 
             var stranger = new Flickr { ApiKey = "fl-app", ApiSecret = "not the secret", AdditionalParameter = "http://www.flickr.com/auth-fl-app" };
-            Assert.False(Web.Completed<DualParameterEventArgs<bool, Exception>>(h => stranger.AuthenticationCompleted += h, () => stranger.Authenticate(new WebBrowser())).Parameter1);
+            Assert.False(Web.SignIn(stranger).Parameter1);
         }
 
         [Fact]
@@ -36,7 +35,7 @@ namespace DalsaBex.Tests
             services.Keys["yt-app"] = "yt-secret";
             new YouTube().Disconnect();
             var youTube = new YouTube { ApiKey = "yt-app", ApiSecret = "yt-secret" };
-            var signedIn = Web.Completed<DualParameterEventArgs<bool, Exception>>(h => youTube.AuthenticationCompleted += h, () => youTube.Authenticate(new WebBrowser()));
+            var signedIn = Web.SignIn(youTube);
             Assert.True(signedIn.Parameter1, "" + signedIn.Parameter2);
             var saved = new YouTube().Profile;
             Assert.Equal(services.User.Id, saved.Id);
@@ -53,7 +52,7 @@ namespace DalsaBex.Tests
             services.Keys["li-app"] = "li-secret";
             new LinkedIn().Disconnect();
             var linkedIn = new LinkedIn { ApiKey = "li-app", ApiSecret = "li-secret" };
-            var signedIn = Web.Completed<DualParameterEventArgs<bool, Exception>>(h => linkedIn.AuthenticationCompleted += h, () => linkedIn.Authenticate(new WebBrowser()));
+            var signedIn = Web.SignIn(linkedIn);
             Assert.True(signedIn.Parameter1, "" + signedIn.Parameter2);
             Assert.Equal(services.User.Name, new LinkedIn().Profile.DisplayName);
 

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using DalsaBex.Social;
 using DalsaBex.Social.Implementations;
-using Microsoft.Phone.Controls;
 using Xunit;
 
 namespace DalsaBex.Tests
@@ -18,7 +17,7 @@ namespace DalsaBex.Tests
             services.Keys["fb-app"] = "fb-secret";
             new Facebook().Disconnect();
             var facebook = new Facebook { ApiKey = "fb-app", Permissions = SocialPermission.Profile | SocialPermission.Post | SocialPermission.CheckIn };
-            var signedIn = Web.Completed<DualParameterEventArgs<bool, Exception>>(h => facebook.AuthenticationCompleted += h, () => facebook.Authenticate(new WebBrowser()));
+            var signedIn = Web.SignIn(facebook);
             Assert.True(signedIn.Parameter1, "" + signedIn.Parameter2);
             Assert.Equal(services.User.Name, facebook.Profile.DisplayName);
             Assert.Equal(services.User.Id, new Facebook().Profile.Id);
@@ -53,7 +52,7 @@ namespace DalsaBex.Tests
             services.Keys["tw-app"] = "tw-secret";
             new Twitter().Disconnect();
             var twitter = new Twitter { ApiKey = "tw-app", ApiSecret = "tw-secret" };
-            var signedIn = Web.Completed<DualParameterEventArgs<bool, Exception>>(h => twitter.AuthenticationCompleted += h, () => twitter.Authenticate(new WebBrowser()));
+            var signedIn = Web.SignIn(twitter);
             Assert.True(signedIn.Parameter1, "" + signedIn.Parameter2);
             Assert.Equal(services.User.Id, twitter.Profile.Id);
             Assert.Equal(services.User.ScreenName, new Twitter().Profile.DisplayName);
@@ -67,7 +66,7 @@ namespace DalsaBex.Tests
             Assert.Null(new Twitter().Profile);
 
             var stranger = new Twitter { ApiKey = "tw-app", ApiSecret = "not the secret" };
-            Assert.False(Web.Completed<DualParameterEventArgs<bool, Exception>>(h => stranger.AuthenticationCompleted += h, () => stranger.Authenticate(new WebBrowser())).Parameter1);
+            Assert.False(Web.SignIn(stranger).Parameter1);
         }
 
         [Fact]

@@ -1,7 +1,9 @@
 // Test helper: starts the web-services stand-in in-process, once, points this process's web
-// requests at it (trusting its CA alone), and waits for a completion event.
+// requests at it (trusting its CA alone), and waits for a completion event or a sign-in.
 using System;
 using System.Threading;
+using DalsaBex.Social;
+using Microsoft.Phone.Controls;
 using WebServices;
 using Xunit;
 
@@ -29,6 +31,12 @@ namespace DalsaBex.Tests
                 Assert.True(done.Wait(10000), "timed out waiting for the completion");
             }
             return result;
+        }
+
+        /// <summary>Signs the network in through a browser and waits for the outcome.</summary>
+        public static DualParameterEventArgs<bool, Exception> SignIn(ISocial network)
+        {
+            return Completed<DualParameterEventArgs<bool, Exception>>(h => network.AuthenticationCompleted += h, () => network.Authenticate(new WebBrowser()));
         }
     }
 }
