@@ -20,6 +20,7 @@ namespace DalsaBex.Tests
             Assert.Null(parsed["c"]);
             Assert.Equal("v w&", parsed["n m"]);
             Assert.Equal(4, parsed.Count);
+            Assert.Equal("1", HttpHelper.ParseParams("a=1&")["a"]);
             Assert.Throws<ArgumentNullException>(() => HttpHelper.ParseParams(""));
         }
 

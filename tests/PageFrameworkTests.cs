@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using DalsaBex.ApplicationServices;
+using DalsaBex.BaseClasses;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
 using Xunit;
@@ -206,6 +207,25 @@ namespace DalsaBex.Tests
                 Assert.Same(third, pivot.Items[1]);
             }
             finally { ListViewModel.Control = "Pano"; }
+        }
+
+        public class PlainPage : BasePhonePage
+        {
+            public int Changes;
+            public PlainPage() { DataContext = new NotifyBase(); }
+            protected override void ViewModelPropertyChanged(object sender, PropertyChangedEventArgs e) { Changes++; }
+        }
+
+        [Fact]
+        public void APageWhoseViewModelLoadsNoDataJoinsItOnce()
+        {
+            Phone.NewApp();
+            var page = Phone.Open<PlainPage>();
+            Phone.Open<SecondPage>();
+            Phone.Frame.PressBackKey();
+            Phone.WaitFor(() => Phone.Frame.Content == page);
+            ((NotifyBase)page.DataContext).RaisePropertyChanged("Title");
+            Assert.Equal(1, page.Changes);
         }
 
         [Fact]

@@ -57,7 +57,7 @@ namespace DalsaBex.Tests
             {
                 Thread.Sleep(30);
                 Interlocked.Decrement(ref Active);
-                EchoCompleted(this, new EchoCompletedEventArgs(text + " " + call, Failure));
+                EchoCompleted?.Invoke(this, new EchoCompletedEventArgs(text + " " + call, Failure));
             });
         }
     }
@@ -170,6 +170,9 @@ namespace DalsaBex.Tests
             Assert.Equal(2, plain.PixelWidth);
             var inverted = Assert.IsType<WriteableBitmap>(converter.Convert(new Uri("Data/theme.bmp", UriKind.Relative), null, "invert", null));
             Assert.Equal(new[] { unchecked((int)0xFFF5EBE1), unchecked((int)0xFF379BFF) }, inverted.Pixels);
+            // Pixels are premultiplied: a transparent pixel stays transparent, a half-transparent red turns half-transparent cyan.
+            var faded = (WriteableBitmap)converter.Convert("Data/theme.png", null, "invert", null);
+            Assert.Equal(new[] { 0, unchecked((int)0x80008080) }, faded.Pixels);
 
             app.Resources["PhoneDarkThemeVisibility"] = Visibility.Collapsed;
             Assert.IsType<WriteableBitmap>(converter.Convert("Data/theme.bmp", null, null, null));
@@ -228,6 +231,10 @@ namespace DalsaBex.Tests
                 Assert.Null(released);
             }
             finally { EchoClient.Hang = false; EchoClient.Active = 0; }
+
+            // A wrapper disposed while no call waits lets no later call through early.
+            new SyncClientBase<EchoClient, IEchoService>().Dispose();
+            Assert.StartsWith("MSFT ", client.Invoke<EchoCompletedEventArgs>(() => client.Proxy.EchoAsync(symbols[0])).Result);
         }
     }
 }

@@ -18,7 +18,7 @@ namespace DalsaBex
         public string KeyName { get; set; }
 
         public IList<T> Items { get; set; }
-        public bool HasItems { get { return Items.FirstOrDefault() != null; } }
+        public bool HasItems { get { return Items.Count > 0; } }
 
         public IEnumerator<T> GetEnumerator()
         {

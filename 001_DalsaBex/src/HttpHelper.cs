@@ -59,7 +59,7 @@ namespace DalsaBex
                 try
                 {
 
-                    // A null RequestObject sends no body, and the chain goes straight on to
+                    // A null RequestObject sends no body: the request stream is closed empty before
                     // BeginGetResponse.
                     if (RequestObject != null)
                     {
@@ -75,6 +75,8 @@ namespace DalsaBex
                             requestStream.Flush();
                         }
                     }
+                    else
+                        Request.EndGetRequestStream(async).Close();
                     // State is passed again as AsyncState so CompleteGetResponse hands the same
                     // caller state to its callbacks.
                     Request.BeginGetResponse(CompleteGetResponse, State);
@@ -410,7 +412,7 @@ namespace DalsaBex
                 // ArgumentException when a decoded name repeats.
                 parsedValues.Add(HttpUtility.UrlDecode(name), HttpUtility.UrlDecode(value));
                 if (i == n - 1 && paramsString[i] == '&')
-                    parsedValues.Add(null, String.Empty);
+                    parsedValues.Add(String.Empty, String.Empty);
             }
 
             return parsedValues;

@@ -67,7 +67,9 @@ namespace System.Windows.Media.Imaging
                 for (int i = 0; i < argb.Length; i++)
                 {
                     var d = image.Data;
-                    argb[i] = (d[4 * i + 3] << 24) | (d[4 * i] << 16) | (d[4 * i + 1] << 8) | d[4 * i + 2];
+                    // The phone keeps premultiplied ARGB: each colour channel is scaled by alpha.
+                    int a = d[4 * i + 3];
+                    argb[i] = (a << 24) | (d[4 * i] * a / 255 << 16) | (d[4 * i + 1] * a / 255 << 8) | d[4 * i + 2] * a / 255;
                 }
                 width = image.Width;
                 height = image.Height;

@@ -170,6 +170,8 @@ namespace DalsaBex.BaseClasses
                     }), loadingViewModel);
                 }, vmLoading);
             }
+            else
+                IsFirstLoad = false;
         }
 
         private void DisplayApplicationBar()

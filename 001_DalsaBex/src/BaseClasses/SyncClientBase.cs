@@ -96,7 +96,8 @@ namespace DalsaBex.BaseClasses
           SyncClientBase<TClientBase, TServiceInterface>.DownloadWait.Set();
         };
 
-        // Add handler and invoke asynchronous method.
+        // Drop a signal left by a Dispose that released no caller, then add handler and invoke asynchronous method.
+        SyncClientBase<TClientBase, TServiceInterface>.DownloadWait.Reset();
         completedEvent.AddEventHandler(this.Proxy, handler);
         try
         {

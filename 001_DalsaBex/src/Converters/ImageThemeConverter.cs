@@ -28,7 +28,8 @@ namespace DalsaBex.Converters
             int a, r, g, b;
             bool keep = parameter != null;
 
-            // Invert the colour channels, keeping the alpha channel
+            // Invert the colour channels, keeping the alpha channel; the pixels are premultiplied,
+            // so each channel is inverted against alpha
             if (Utilities.IsDarkTheme == keep)
             {
                 WriteableBitmap bitmapWritable = new WriteableBitmap(SourceBitmap);
@@ -38,11 +39,11 @@ namespace DalsaBex.Converters
                     for (int x = 0; x < bitmapWritable.PixelWidth; x++)
                     {
                         int pixel = bitmapWritable.Pixels[index];
-                        a = pixel >> 24; pixel -= a << 24;
+                        a = (pixel >> 24) & 0xFF; pixel -= a << 24;
                         r = pixel >> 16; pixel -= r << 16;
                         g = pixel >> 8; pixel -= g << 8;
                         b = pixel;
-                        bitmapWritable.Pixels[index] = (a << 24) | ((255 - r) << 16) | ((255 - g) << 8) | (255 - b);
+                        bitmapWritable.Pixels[index] = (a << 24) | ((a - r) << 16) | ((a - g) << 8) | (a - b);
                         index++;
                     }
                 }
