@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using System.Threading;
+using Microsoft.Phone.Controls;
 using DalsaBex.Social;
 using DalsaBex.Social.Implementations;
 using Xunit;
@@ -33,6 +35,11 @@ namespace DalsaBex.Tests
             Assert.False(Web.Completed<TripleParameterEventArgs<bool, string, Exception>>(h => live.PostCompleted += h, () => live.Post("Again")).Parameter1);
             live.Disconnect();
             Assert.Null(new WindowsLive().Profile);
+            Assert.False(Web.Completed<DualParameterEventArgs<bool, Exception>>(h => live.AuthenticationCompleted += h, () => live.RenewRefreshToken()).Parameter1);
+
+            var stranger = new WindowsLive { ApiKey = "wl-app", ApiSecret = "not the secret" };
+            Assert.False(Web.SignIn(stranger).Parameter1);
+            Assert.False(stranger.IsAuthenticated);
         }
 
         [Fact]
@@ -46,6 +53,15 @@ namespace DalsaBex.Tests
             Assert.True(signedIn.Parameter1, "" + signedIn.Parameter2);
             Assert.Equal(services.User.Id, foursquare.Profile.Id);
             Assert.Equal(services.User.Name, new FourSquare().Profile.DisplayName);
+
+            // A second sign-in on the same browser completes once.
+            var browser = new WebBrowser();
+            var completions = 0;
+            foursquare.AuthenticationCompleted += (sender, e) => Interlocked.Increment(ref completions);
+            Web.Completed<DualParameterEventArgs<bool, Exception>>(h => foursquare.AuthenticationCompleted += h, () => foursquare.Authenticate(browser));
+            Web.Completed<DualParameterEventArgs<bool, Exception>>(h => foursquare.AuthenticationCompleted += h, () => foursquare.Authenticate(browser));
+            Thread.Sleep(500);
+            Assert.Equal(2, completions);
             foursquare.Disconnect();
             Assert.Null(new FourSquare().Profile);
 
@@ -69,6 +85,10 @@ namespace DalsaBex.Tests
             Assert.Equal(SocialPermission.Profile, new GooglePlus().Profile.Permissions);
             google.Disconnect();
             Assert.Null(new GooglePlus().Profile);
+
+            var stranger = new GooglePlus { ApiKey = "gp-app", ApiSecret = "not the secret" };
+            Assert.False(Web.SignIn(stranger).Parameter1);
+            Assert.False(stranger.IsAuthenticated);
         }
     }
 }

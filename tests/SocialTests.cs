@@ -1,5 +1,6 @@
 using System;
 using System.Device.Location;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using DalsaBex.Social;
@@ -28,7 +29,11 @@ namespace DalsaBex.Tests
             Assert.True(Web.Completed<DualParameterEventArgs<bool, Exception>>(h => facebook.CommentCompleted += h, () => facebook.Comment(posted.Parameter2, "Nice")).Parameter1);
             Assert.True(Web.Completed<DualParameterEventArgs<bool, Exception>>(h => facebook.LikeCompleted += h, () => facebook.Like(posted.Parameter2)).Parameter1);
             Assert.True(Web.Completed<DualParameterEventArgs<bool, Exception>>(h => facebook.RepostCompleted += h, () => facebook.Repost(posted.Parameter2, "Look")).Parameter1);
-            Assert.True(Web.Completed<DualParameterEventArgs<bool, Exception>>(h => facebook.CheckInCompleted += h, () => facebook.CheckIn(new GeoCoordinate(-37.8, 145.0, 0), "Cafe", "Here")).Parameter1);
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try { Assert.True(Web.Completed<DualParameterEventArgs<bool, Exception>>(h => facebook.CheckInCompleted += h, () => facebook.CheckIn(new GeoCoordinate(-37.8, 145.5, 0), "Cafe", "Here")).Parameter1); }
+            finally { CultureInfo.CurrentCulture = culture; }
+            Assert.Equal("{\"latitude\":\"-37.8\", \"longitude\":\"145.5\"}", services.Posts.Last(p => p.Kind == "checkin").Fields["coordinates"]);
             Assert.True(Web.Completed<TripleParameterEventArgs<bool, string, Exception>>(h => facebook.PostImageCompleted += h, () => facebook.PostImage(new MemoryStream(new byte[] { 1, 2, 3 }), "Pic")).Parameter1);
             Assert.True(Web.Completed<TripleParameterEventArgs<bool, string, Exception>>(h => facebook.PostVideoCompleted += h, () => facebook.PostVideo(new MemoryStream(new byte[] { 4, 5 }), "Clip")).Parameter1);
             var kinds = services.Posts.Where(p => p.Network == "Facebook" && p.AccountId == services.User.Id).Select(p => p.Kind).ToList();

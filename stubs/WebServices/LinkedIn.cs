@@ -19,7 +19,7 @@ namespace WebServices
                 var consumer = Signed(request, false);
                 if (consumer == null) return Response.Form("oauth_problem=signature_invalid", 401);
                 var token = Issue(consumer.Key, null);
-                return Response.Form("oauth_token=" + token.Value + "&oauth_token_secret=" + token.Secret + "&oauth_expires_in=599");
+                return Response.Form("oauth_token=" + token.Value + "&oauth_token_secret=" + System.Uri.EscapeDataString(token.Secret) + "&oauth_expires_in=599");
             });
             Route("GET", @"www\.linkedin\.com/uas/oauth/authorize", (request, match) =>
             {
@@ -48,7 +48,7 @@ namespace WebServices
                     return Response.Form("oauth_problem=token_rejected", 401);
                 var token = Issue(requestToken.Key, requestToken.Account);
                 token.Authorized = true;
-                return Response.Form("oauth_token=" + token.Value + "&oauth_token_secret=" + token.Secret);
+                return Response.Form("oauth_token=" + token.Value + "&oauth_token_secret=" + System.Uri.EscapeDataString(token.Secret));
             });
             Route("GET", @"api\.linkedin\.com/v1/people/~", (request, match) => LinkedInCall(request, token =>
                 LinkedInXml(new XElement("person", new XElement("first-name", token.Account.FirstName), new XElement("last-name", token.Account.LastName)))));

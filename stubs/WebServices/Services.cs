@@ -116,9 +116,10 @@ namespace WebServices
             return Interlocked.Increment(ref lastId).ToString();
         }
 
+        /// <summary>Issues a token; its secret is base64, with + / =, which form answers must encode.</summary>
         public Token Issue(string key, Account account, string scope = null)
         {
-            var token = new Token { Value = Guid.NewGuid().ToString("N"), Secret = Guid.NewGuid().ToString("N"), Key = key, Account = account, Scope = scope };
+            var token = new Token { Value = Guid.NewGuid().ToString("N"), Secret = Convert.ToBase64String(Guid.NewGuid().ToByteArray()), Key = key, Account = account, Scope = scope };
             Tokens[token.Value] = token;
             return token;
         }

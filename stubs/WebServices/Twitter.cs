@@ -19,7 +19,7 @@ namespace WebServices
                 var consumer = Signed(request, false);
                 if (consumer == null) return Response.Text("Failed to validate oauth signature and token", "text/plain", 401);
                 var token = Issue(consumer.Key, null);
-                return Response.Form("oauth_token=" + token.Value + "&oauth_token_secret=" + token.Secret + "&oauth_callback_confirmed=true");
+                return Response.Form("oauth_token=" + token.Value + "&oauth_token_secret=" + System.Uri.EscapeDataString(token.Secret) + "&oauth_callback_confirmed=true");
             });
             Route("GET", @"api\.twitter\.com/oauth/authorize", (request, match) =>
             {
@@ -50,7 +50,7 @@ namespace WebServices
                     return Response.Text("Invalid request token", "text/plain", 401);
                 var token = Issue(requestToken.Key, requestToken.Account);
                 token.Authorized = true;
-                return Response.Form("oauth_token=" + token.Value + "&oauth_token_secret=" + token.Secret
+                return Response.Form("oauth_token=" + token.Value + "&oauth_token_secret=" + System.Uri.EscapeDataString(token.Secret)
                     + "&user_id=" + token.Account.Id + "&screen_name=" + token.Account.ScreenName);
             });
             Route("GET", @"search\.twitter\.com/search\.atom", (request, match) => Search(request.Query));

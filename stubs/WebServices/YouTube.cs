@@ -22,7 +22,7 @@ namespace WebServices
                 var query = request.Query;
                 if (!query.ContainsKey("scope")) return Response.Text("Invalid scope: ", "text/plain", 400);
                 var token = Issue(consumer.Key, null, query["scope"]);
-                return Response.Form("oauth_token=" + token.Value + "&oauth_token_secret=" + token.Secret);
+                return Response.Form("oauth_token=" + token.Value + "&oauth_token_secret=" + System.Uri.EscapeDataString(token.Secret));
             });
             Route("GET", @"www\.google\.com/accounts/OAuthAuthorizeToken", (request, match) =>
             {
@@ -43,7 +43,7 @@ namespace WebServices
                     return Response.Text("Invalid AuthSub token.", "text/plain", 400);
                 var token = Issue(requestToken.Key, requestToken.Account, requestToken.Scope);
                 token.Authorized = true;
-                return Response.Form("oauth_token=" + token.Value + "&oauth_token_secret=" + token.Secret);
+                return Response.Form("oauth_token=" + token.Value + "&oauth_token_secret=" + System.Uri.EscapeDataString(token.Secret));
             });
             Route("GET", @"gdata\.youtube\.com/feeds/api/users/default", (request, match) =>
             {

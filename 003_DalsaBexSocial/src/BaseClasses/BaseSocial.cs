@@ -249,7 +249,7 @@ namespace DalsaBex.Social.BaseClasses
 
         #region ShortenUrl
 
-        public bool CanShortenUrl
+        public virtual bool CanShortenUrl
         {
             get { return false; }
         }

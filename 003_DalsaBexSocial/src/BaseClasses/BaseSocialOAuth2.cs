@@ -170,6 +170,8 @@ namespace DalsaBex.Social.BaseClasses
                     if (browser != null)
                     {
                         browser.Navigated -= BrowserNavigated;
+                        browser.Navigating -= BrowserNavigating;
+                        browser.LoadCompleted -= BrowserLoadCompleted;
                     }
 
                     Interlocked.Exchange(ref this.isAuthenticating, 0);

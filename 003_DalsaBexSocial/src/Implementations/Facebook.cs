@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Device.Location;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
@@ -399,7 +400,7 @@ namespace DalsaBex.Social.Implementations
             }
 
             var url = string.Format(FacebookCheckinsUrlTemplate, this.Profile.Id);
-            var coordinates = "{\"latitude\":\"" + location.Latitude + "\", \"longitude\":\"" + location.Longitude + "\"}";
+            var coordinates = "{\"latitude\":\"" + location.Latitude.ToString(CultureInfo.InvariantCulture) + "\", \"longitude\":\"" + location.Longitude.ToString(CultureInfo.InvariantCulture) + "\"}";
             HttpHelper.WebRequest(url, HttpMethod.POST, string.Empty, ContentTypes.FormUrlEncoded,
                 // Write the data portion of the request
                  (reqStrm, state) =>

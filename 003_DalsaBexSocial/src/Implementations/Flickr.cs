@@ -227,18 +227,25 @@ namespace DalsaBex.Social.Implementations
             request.BeginGetResponse(result =>
             {
                 HttpWebRequest associatedRequest = result.AsyncState as HttpWebRequest;
-                using (WebResponse resp = associatedRequest.EndGetResponse(result))
+                try
                 {
-                    using (Stream stream = resp.GetResponseStream())
+                    using (WebResponse resp = associatedRequest.EndGetResponse(result))
                     {
-                        XElement responseElement = XElement.Load(stream);
+                        using (Stream stream = resp.GetResponseStream())
+                        {
+                            XElement responseElement = XElement.Load(stream);
 
-                        // The text of the first token element, or null if there is none, is passed
-                        // straight on to the next exchange.
-                        string authenticationToken = responseElement.Descendants("token").Select(x => x.Value).FirstOrDefault();
+                            // The text of the first token element, or null if there is none, is passed
+                            // straight on to the next exchange.
+                            string authenticationToken = responseElement.Descendants("token").Select(x => x.Value).FirstOrDefault();
 
-                        RetrieveAccessToken(authenticationToken);
+                            RetrieveAccessToken(authenticationToken);
+                        }
                     }
+                }
+                catch (Exception ex)
+                {
+                    CompleteAuthentication(false, ex);
                 }
             }, request);
         }

@@ -109,14 +109,22 @@ namespace DalsaBex.Social.Implementations
             request.ContentType = "application/x-www-form-urlencoded";
             request.BeginGetRequestStream(delegate(IAsyncResult reqResult)
                                               {
-                                                  using (var reqStream = request.EndGetRequestStream(reqResult))
+                                                  try
                                                   {
-                                                      using (var writer = new StreamWriter(reqStream))
+                                                      using (var reqStream = request.EndGetRequestStream(reqResult))
                                                       {
-                                                          writer.Write("oauth_token=" + Profile.AccessToken);
-                                                          writer.Write("&shout=" + HttpUtility.UrlEncode(status));
-                                                          writer.Write("&broadcast=private");
+                                                          using (var writer = new StreamWriter(reqStream))
+                                                          {
+                                                              writer.Write("oauth_token=" + Profile.AccessToken);
+                                                              writer.Write("&shout=" + HttpUtility.UrlEncode(status));
+                                                              writer.Write("&broadcast=private");
+                                                          }
                                                       }
+                                                  }
+                                                  catch (Exception ex)
+                                                  {
+                                                      CompletePost(false, ex, null);
+                                                      return;
                                                   }
 
                                                   request.BeginGetResponse(result =>

@@ -137,22 +137,30 @@ namespace DalsaBex.Social.Implementations
                              var responseRequest = result.AsyncState as HttpWebRequest;
 
                              // End the request to complete it
-                             using (var response = responseRequest.EndGetResponse(result))
+                             try
                              {
-                                 using (var stream = response.GetResponseStream())
+                                 using (var response = responseRequest.EndGetResponse(result))
                                  {
-                                     var serializer = new DataContractJsonSerializer(typeof(GooglePlusAuthorizationCode));
-                                     var responseData = serializer.ReadObject(stream) as GooglePlusAuthorizationCode;
-                                     this.Profile = new BaseProfile
+                                     using (var stream = response.GetResponseStream())
                                      {
-                                         AccessToken = responseData.AccessToken,
-                                         RefreshToken = responseData.RefreshToken,
-                                         Permissions = this.Permissions,
-                                         LastRefreshed = DateTime.Now
-                                     };
+                                         var serializer = new DataContractJsonSerializer(typeof(GooglePlusAuthorizationCode));
+                                         var responseData = serializer.ReadObject(stream) as GooglePlusAuthorizationCode;
+                                         this.Profile = new BaseProfile
+                                         {
+                                             AccessToken = responseData.AccessToken,
+                                             RefreshToken = responseData.RefreshToken,
+                                             Permissions = this.Permissions,
+                                             LastRefreshed = DateTime.Now
+                                         };
 
-                                     this.CompleteLogin2();
+                                         this.CompleteLogin2();
+                                     }
                                  }
+                             }
+                             catch (Exception ex)
+                             {
+                                 this.Profile = null;
+                                 this.CompleteAuthentication(false, ex);
                              }
                          },
                          reqestFromResponseResult);

@@ -332,7 +332,7 @@ namespace DalsaBex.Social.Implementations
                 return null;
             }
             var pairs = responseText.Split(new[] { '&' });
-            var kvps = (from pair in pairs select pair.Split(new[] { '=' }) into bits where bits.Length == 2 select new KeyValuePair<string, string>(bits[0], bits[1])).ToArray();
+            var kvps = (from pair in pairs select pair.Split(new[] { '=' }) into bits where bits.Length == 2 select new KeyValuePair<string, string>(bits[0], HttpUtility.UrlDecode(bits[1]))).ToArray();
             return kvps;
         }
 
@@ -369,6 +369,7 @@ namespace DalsaBex.Social.Implementations
             }
             if (string.IsNullOrEmpty(pin))
             {
+                Profile = null;
                 CompleteAuthentication(false, null);
             }
             pin = null;
@@ -419,6 +420,7 @@ namespace DalsaBex.Social.Implementations
                                              }
                                              catch (Exception ex)
                                              {
+                                                 Profile = null;
                                                  CompleteAuthentication(false, ex);
                                              }
                                          }, request);
@@ -468,12 +470,20 @@ namespace DalsaBex.Social.Implementations
             request.BeginGetRequestStream(reqresult =>
             {
                 var req = reqresult.AsyncState as HttpWebRequest;
-                using (var responseStream = req.EndGetRequestStream(reqresult))
+                try
                 {
-                    using (var writer = new StreamWriter(responseStream))
+                    using (var responseStream = req.EndGetRequestStream(reqresult))
                     {
-                        writer.Write(share);
+                        using (var writer = new StreamWriter(responseStream))
+                        {
+                            writer.Write(share);
+                        }
                     }
+                }
+                catch (Exception ex)
+                {
+                    CompletePost(false, ex, null);
+                    return;
                 }
 
                 req.BeginGetResponse(result =>

@@ -522,11 +522,11 @@ namespace DalsaBex.Social.Implementations
             var str = responseText.Split('&');
 
             // Parses a form-encoded reply such as "oauth_token=abc&oauth_token_secret=def" into
-            // pairs and drops any piece that does not have exactly one '='.
+            // decoded pairs and drops any piece that does not have exactly one '='.
             var kvps = str
                 .Select(pair => new { pair, bits = pair.Split('=') })
                 .Where(a => a.bits.Length == 2)
-                .Select(a => new KeyValuePair<string, string>(a.bits[0], a.bits[1]))
+                .Select(a => new KeyValuePair<string, string>(a.bits[0], HttpUtility.UrlDecode(a.bits[1])))
                 .ToArray();
             return kvps;
         }
@@ -538,6 +538,7 @@ namespace DalsaBex.Social.Implementations
             // matches. The comparison is against the lowercase constant.
             if (e.Uri.AbsoluteUri.ToLower() == AuthorizeUrl)
             {
+                browser.LoadCompleted -= BrowserNavigated;
                 var html = browser.SaveToString();
                 // The PIN is taken from the first <code> element holding only letters, digits or
                 // underscores.
@@ -560,7 +561,8 @@ namespace DalsaBex.Social.Implementations
                 if (String.IsNullOrEmpty(pin))
                 {
                     // A matching page with no PIN is reported as a failed sign-in with no
-                    // exception.
+                    // exception, and the request token is dropped.
+                    Profile = null;
                     CompleteAuthentication(false, null);
                 }
                 // Cleared so that later requests, such as Post, do not carry an oauth_verifier.
@@ -611,6 +613,7 @@ namespace DalsaBex.Social.Implementations
                                                                }
 															   catch (Exception e)
 															   {
+															       Profile = null;
 															       CompleteAuthentication(false, e);
 															   }
 														   }, request);
@@ -633,12 +636,20 @@ namespace DalsaBex.Social.Implementations
             request.BeginGetRequestStream((reqresult) =>
                                                {
                                                    var req = reqresult.AsyncState as HttpWebRequest;
-                                                   using (var reqStream = req.EndGetRequestStream(reqresult))
+                                                   try
                                                    {
-                                                       using (StreamWriter rr = new StreamWriter(reqStream))
+                                                       using (var reqStream = req.EndGetRequestStream(reqresult))
                                                        {
-                                                           rr.Write(body);
+                                                           using (StreamWriter rr = new StreamWriter(reqStream))
+                                                           {
+                                                               rr.Write(body);
+                                                           }
                                                        }
+                                                   }
+                                                   catch (Exception ex)
+                                                   {
+                                                       CompletePost(false, ex);
+                                                       return;
                                                    }
                                                    req.BeginGetResponse((result) =>
                                                                             {

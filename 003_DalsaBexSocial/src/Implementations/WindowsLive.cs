@@ -72,22 +72,30 @@ namespace DalsaBex.Social.Implementations
             request.BeginGetResponse(
                 (result) => {
                     var loginRequest = result.AsyncState as HttpWebRequest;
-                    using (var response = loginRequest.EndGetResponse(result))
+                    try
                     {
-                        using (var stream = response.GetResponseStream())
+                        using (var response = loginRequest.EndGetResponse(result))
                         {
-                            DataContractJsonSerializer ser = new DataContractJsonSerializer(typeof(WindowsLiveAuthorizationCode));
-                            var authorizationCode = ser.ReadObject(stream) as WindowsLiveAuthorizationCode;
-                            Profile = new BaseProfile()
+                            using (var stream = response.GetResponseStream())
                             {
-                                AccessToken = authorizationCode.AccessToken,
-                                RefreshToken = authorizationCode.RefreshToken,
-                                Permissions = this.Permissions,
-                                LastRefreshed = DateTime.Now
-                            };
+                                DataContractJsonSerializer ser = new DataContractJsonSerializer(typeof(WindowsLiveAuthorizationCode));
+                                var authorizationCode = ser.ReadObject(stream) as WindowsLiveAuthorizationCode;
+                                Profile = new BaseProfile()
+                                {
+                                    AccessToken = authorizationCode.AccessToken,
+                                    RefreshToken = authorizationCode.RefreshToken,
+                                    Permissions = this.Permissions,
+                                    LastRefreshed = DateTime.Now
+                                };
 
-                            base.CompleteLogin();
+                                base.CompleteLogin();
+                            }
                         }
+                    }
+                    catch (Exception ex)
+                    {
+                        Profile = null;
+                        this.CompleteAuthentication(false, ex);
                     }
                 }
                 , request
@@ -144,7 +152,7 @@ namespace DalsaBex.Social.Implementations
         /// </summary>
         public void RenewRefreshToken()
         {
-            if (string.IsNullOrWhiteSpace(WindowsLiveSettings.Instance.Profile.RefreshToken))
+            if (WindowsLiveSettings.Instance.Profile == null || string.IsNullOrWhiteSpace(WindowsLiveSettings.Instance.Profile.RefreshToken))
             {
                 this.CompleteAuthentication(false, null);
                 return;
@@ -214,8 +222,16 @@ namespace DalsaBex.Social.Implementations
             {
                 var statusUpdate = new StatusUpdate() { message = message };
                 DataContractJsonSerializer ser = new DataContractJsonSerializer(typeof(StatusUpdate));
-                using (Stream requestStream = request.EndGetRequestStream(reqResult))
-                    ser.WriteObject(requestStream, statusUpdate);
+                try
+                {
+                    using (Stream requestStream = request.EndGetRequestStream(reqResult))
+                        ser.WriteObject(requestStream, statusUpdate);
+                }
+                catch (Exception ex)
+                {
+                    CompletePost(false, ex, null);
+                    return;
+                }
 
                 request.BeginGetResponse((result) =>
                 {

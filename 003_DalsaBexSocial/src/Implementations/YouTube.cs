@@ -404,8 +404,7 @@ namespace DalsaBex.Social.Implementations
         /// <summary>
         /// Parses a form-encoded token response and overwrites token and tokenSecret with the
         /// oauth_token and oauth_token_secret values, or null for an absent key. An empty response
-        /// returns null and leaves both fields as they were. Values are stored as received, without
-        /// URL decoding.
+        /// returns null and leaves both fields as they were. Values are stored URL-decoded.
         /// </summary>
         private IEnumerable<KeyValuePair<string, string>> ExtractTokenInfo(string responseText)
         {
@@ -415,7 +414,7 @@ namespace DalsaBex.Social.Implementations
             var parameters = responseText.Split(new[] {'&'})
                                   .Select(pair => new { pair, bits = pair.Split('=') })
                                   .Where(a => a.bits.Length == 2)
-                                  .Select(a => new KeyValuePair<string, string>(a.bits[0], a.bits[1]))
+                                  .Select(a => new KeyValuePair<string, string>(a.bits[0], HttpUtility.UrlDecode(a.bits[1])))
                                   .ToArray();
             token = parameters.Where(kvp => kvp.Key == OAuthTokenKey)
                               .Select(kvp => kvp.Value)
@@ -432,6 +431,7 @@ namespace DalsaBex.Social.Implementations
             // The check ignores case; every other page change, such as the login form, is ignored.
             if (e.Uri.AbsoluteUri.ToLower().Contains("oauth_token_authorized"))
             {
+                ((WebBrowser)sender).Navigated -= BrowserNavigated;
                 RetrieveAccessToken();
             }
         }
