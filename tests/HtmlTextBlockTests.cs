@@ -56,6 +56,13 @@ namespace DalsaBex.Tests
             Assert.Equal(accent, ((SolidColorBrush)((HyperlinkButton)children[3]).Foreground).Color);
             Assert.Equal(new[] { "http://example.com/x", "http://example.com/y", "http://www.youtube.com/watch?v=abc123", "http://twitter.com/@bob" },
                 block.Links.Select(l => l.Url));
+
+            // Other tags that begin with "a", a script closed in capitals, relative and unquoted sources.
+            block.Text = "<p><abbr>HTML</abbr> page</p><script>x</SCRIPT>after<img alt=\"pic\" src = images/b.png><a href=\"about.html\">about</a>";
+            children = ((StackPanel)block.Content).Children;
+            Assert.Equal(new[] { "HTML| page", "after" }, children.OfType<TextBlock>().Select(Runs));
+            Assert.Equal("images/b.png", ((BitmapImage)children.OfType<Image>().Single().Source).UriSource.OriginalString);
+            Assert.Equal("about -> about.html", Link(children.Last()));
         }
 
         [Fact]

@@ -291,7 +291,7 @@ namespace DalsaBex.WindowsPhone.Controls
                     underscoreCount += (isEnd ? -1 : 1);
                 }
                 //<a href="link"> 
-                else if (lowerCaseTag.StartsWith("<a") || lowerCaseTag == "</a>")
+                else if (lowerCaseTag.StartsWith("<a ") || lowerCaseTag == "<a>" || lowerCaseTag == "</a>")
                 {
                     string openCloseTag = ExtractTagContent(text, currentMatch, "</a>");
                     if (openCloseTag.Length > lowerCaseTag.Length + 4)
@@ -335,16 +335,16 @@ namespace DalsaBex.WindowsPhone.Controls
                 }
                 else if (lowerCaseTag.StartsWith("<img"))
                 {
-                    int index = lowerCaseTag.IndexOf("src");
+                    // src="link", src='link' or src=link, with or without spaces around the =
+                    Match source = Regex.Match(currentMatch.Value, @"src\s*=\s*[""']?([^""'\s>]+)", RegexOptions.IgnoreCase);
 
-                    string link = currentMatch.Value.Substring(index + 5, currentMatch.Value.IndexOfAny(new[] { '"', '\'' }, index + 6) - (index + 5));
-
-                    textElements.Add(new ImageText { ImageUrl = link });
+                    if (source.Success)
+                        textElements.Add(new ImageText { ImageUrl = source.Groups[1].Value });
                 }
                 else if (lowerCaseTag.Contains("<script"))
                 {
                     Match endMatch = tagFinder.Match(text, currentMatch.Index + 1);
-                    while (endMatch.Success && endMatch.Value != "</script>")
+                    while (endMatch.Success && endMatch.Value.ToLower() != "</script>")
                     {
                         // keep hitting the trailing tags until we find the closing match for the script tag
                         endMatch = tagFinder.Match(text, endMatch.Index + 1);
@@ -447,7 +447,7 @@ namespace DalsaBex.WindowsPhone.Controls
 
                         var img = new Image
                         {
-                            Source = new BitmapImage(new Uri(imgInfo.ImageUrl)),
+                            Source = new BitmapImage(new Uri(imgInfo.ImageUrl, UriKind.RelativeOrAbsolute)),
                             Margin = new Thickness(20, 0, 20, 0),
                             MaxHeight = 400,
                             Stretch = Stretch.Uniform
@@ -648,7 +648,7 @@ namespace DalsaBex.WindowsPhone.Controls
                 Content = text.Text,
                 Foreground = LinkBrush,
                 TargetName = "_blank",
-                NavigateUri = new Uri(text.LinkUrl),
+                NavigateUri = new Uri(text.LinkUrl, UriKind.RelativeOrAbsolute),
                 HorizontalAlignment = HorizontalAlignment.Left,
                 Margin = new Thickness(-12, 0, -12, 0)
             };
