@@ -1,12 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text;
 using System.Windows;
 using DalsaBex.SocialReader;
 using DalsaBex.SocialReader.Lists;
 using DalsaBex.SocialReader.Lists.Filters;
+using DalsaBex.SocialReader.Parsers;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Marketplace;
 using WebServices;
@@ -129,6 +132,10 @@ namespace DalsaBex.Tests
             Assert.Equal("The first post", enclosure.Caption);
             Assert.StartsWith("https://graph.facebook.com/" + PageOwner.Id + "/posts?until=", ReaderSettings.Instance.RetrieveMoreLink(configuration.Sources[0]));
             Assert.StartsWith("https://graph.facebook.com/" + PageOwner.Id + "/posts?since=", ReaderSettings.Instance.RetrieveRefreshLink(configuration.Sources[0]));
+            // A last page without paging still gives its posts and keeps the links.
+            var lastPage = new MemoryStream(Encoding.UTF8.GetBytes("{\"data\":[{\"id\":\"7_1\",\"message\":\"Last\",\"created_time\":\"2011-06-13T08:00:00+0000\"}]}"));
+            Assert.Equal("Last", new FacebookParser<SocialActivity>().Parse(configuration.Sources[0], lastPage).Single().Description);
+            Assert.StartsWith("https://graph.facebook.com/" + PageOwner.Id + "/posts?until=", ReaderSettings.Instance.RetrieveMoreLink(configuration.Sources[0]));
 
             var tweet = activities.First(a => a.FeedSource.Name == "Search");
             Assert.Equal("Tom & Jerry's \"show\" " + Tag, tweet.Description);

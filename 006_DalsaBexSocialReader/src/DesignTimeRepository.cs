@@ -69,6 +69,8 @@ namespace DalsaBex.SocialReader
                     sampleActivities.Select<SocialActivity, ISocialActivityWrapper>(a => new SocialActivityWrapper { SocialActivity = a, TrialModeOverVisibility=Visibility.Collapsed })
                 );
 
+                foreach (var activityList in FilteredLists)
+                    activityList.Activities.Clear();
                 foreach (var item in activitiesCollection)
                     foreach (var activityList in FilteredLists)
                         if (activityList.FilterRule(item.SocialActivity))

@@ -7,6 +7,6 @@ namespace DalsaBex.SocialReader.Lists
   public interface IReaderList
   {
     string ListName { get; set; }
-    List<IListFilter> Filters { get; }
+    List<Filters.IListFilter> Filters { get; }
   }
 }

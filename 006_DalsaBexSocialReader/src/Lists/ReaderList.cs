@@ -13,11 +13,11 @@ namespace DalsaBex.SocialReader.Lists
 	public class ReaderList : IReaderList
 	{
 		public string ListName { get; set; }
-		public List<IListFilter> Filters { get; private set; }
+		public List<Filters.IListFilter> Filters { get; private set; }
 
 		public ReaderList()
 		{
-			Filters = new List<IListFilter>();
+			Filters = new List<Filters.IListFilter>();
 		}
 	}
 }

@@ -28,9 +28,13 @@ namespace DalsaBex.SocialReader.Parsers
 				return new SocialActivity[0];
 			}
 
-			// Next serves "more" requests and previous serves refreshes.
-			ReaderSettings.Instance.WriteMoreLink(source, wrapper.Paging.Next);
-			ReaderSettings.Instance.WriteRefreshLink(source, wrapper.Paging.Previous);
+			// Next serves "more" requests and previous serves refreshes; a reply without paging
+			// leaves the stored links unchanged.
+			if (wrapper.Paging != null)
+			{
+				ReaderSettings.Instance.WriteMoreLink(source, wrapper.Paging.Next);
+				ReaderSettings.Instance.WriteRefreshLink(source, wrapper.Paging.Previous);
+			}
 
 			var messageData = wrapper.Data;
 			//Load the socialActivities from the message data

@@ -425,6 +425,7 @@ namespace DalsaBex.SocialReader.Pages.Reader
                 case PostType.Reply:
                 case PostType.ReplyAll:
                     CharactersRemainingVisibility = Visibility.Visible;
+                    CharactersRemaining = 140 - (TextToPost ?? string.Empty).Length;
                     break;
 
             }
