@@ -237,6 +237,8 @@ namespace DalsaBex.GeoWatcher
 
         private void TimerCallback(object state)
         {
+            // A callback that comes after Stop neither reports nor re-arms the timer.
+            if (this.Status == GeoPositionStatus.Disabled) return;
             if (this.Status == GeoPositionStatus.Initializing)
             {
                 this.Status = GeoPositionStatus.NoData;
