@@ -86,7 +86,7 @@ namespace DalsaBex.ApplicationServices
                                                                      {
                                                                          using (var remoteStream = response.GetResponseStream())
                                                                          {
-                                                                             var tempCachedFile = "__Cached__" +
+                                                                             var tempCachedFile = RemoteFileInfo.LocalFilePrefix +
                                                                                                   Guid.NewGuid() +
                                                                                                   returnedRemoteFileInfo.Name;
 

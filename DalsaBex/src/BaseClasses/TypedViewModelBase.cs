@@ -230,9 +230,8 @@ namespace DalsaBex.BaseClasses
 		#region Storyboards
 		public T CurrentState<T>() where T : struct
 		{
-			var CurrentStateValue = CurrentStates.SafeDictionaryValue(typeof(T).FullName);
-			var value = Utilities.EnumParse<T>(CurrentStateValue, true);
-			return value;
+			var currentStateValue = CurrentStates.SafeDictionaryValue(typeof(T).FullName);
+			return Utilities.EnumParse<T>(currentStateValue, true);
 		}
 
 		/// <summary>
@@ -243,10 +242,10 @@ namespace DalsaBex.BaseClasses
 		/// <param name="useTransitions">if set to <c>true</c> use transitions, when going to new view state.</param>
 		public void ChangePageState<T>(T stateName, bool useTransitions = true) where T : struct
 		{
-			var CurrentStateValue = CurrentStates.SafeDictionaryValue(typeof(T).FullName);
+			var currentStateValue = CurrentStates.SafeDictionaryValue(typeof(T).FullName);
 
 			var stateNameString = stateName.ToString();
-			if (string.IsNullOrWhiteSpace(CurrentStateValue) || CurrentStateValue != stateNameString)
+			if (string.IsNullOrWhiteSpace(currentStateValue) || currentStateValue != stateNameString)
 			{
 				StateChanged.SafeRaise(this, stateNameString, useTransitions);
 				CurrentStates[typeof(T).FullName] = stateNameString;

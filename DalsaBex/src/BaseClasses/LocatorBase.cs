@@ -31,8 +31,7 @@ namespace DalsaBex.BaseClasses
                     Navigation = rootFrame.AsInterface();
                 }
             }
-            var viewModel = Activator.CreateInstance(typeof(T), new object[] { Repository, Dispatcher, Navigation }) as ViewModelBase;
-            return viewModel as T;
+            return Activator.CreateInstance(typeof(T), new object[] { Repository, Dispatcher, Navigation }) as T;
         }
 
         public IBaseRepository Repository

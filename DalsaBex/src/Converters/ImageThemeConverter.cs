@@ -16,23 +16,23 @@ namespace DalsaBex.Converters
         {
             if (value == null) return null;
 
-            Uri SourceUri = value as Uri;
-            if (SourceUri == null)
+            Uri sourceUri = value as Uri;
+            if (sourceUri == null)
             {
-                if (value is string) SourceUri = new Uri(value as string, UriKind.Relative);
+                if (value is string) sourceUri = new Uri(value as string, UriKind.Relative);
                 else return null;
             }
 
-            BitmapImage SourceBitmap = new BitmapImage { CreateOptions = BitmapCreateOptions.None, UriSource = SourceUri };
+            BitmapImage sourceBitmap = new BitmapImage { CreateOptions = BitmapCreateOptions.None, UriSource = sourceUri };
 
             int a, r, g, b;
-            bool keep = parameter != null;
+            bool hasParameter = parameter != null;
 
             // Invert the colour channels, keeping the alpha channel; the pixels are premultiplied,
             // so each channel is inverted against alpha
-            if (Utilities.IsDarkTheme == keep)
+            if (Utilities.IsDarkTheme == hasParameter)
             {
-                WriteableBitmap bitmapWritable = new WriteableBitmap(SourceBitmap);
+                WriteableBitmap bitmapWritable = new WriteableBitmap(sourceBitmap);
                 int index = 0;
                 for (int y = 0; y < bitmapWritable.PixelHeight; y++)
                 {
@@ -50,7 +50,7 @@ namespace DalsaBex.Converters
                 return bitmapWritable;
             }
 
-            return SourceBitmap;
+            return sourceBitmap;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

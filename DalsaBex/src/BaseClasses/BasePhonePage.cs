@@ -74,9 +74,9 @@ namespace DalsaBex.BaseClasses
 
             if (IsFirstLoad)
             {
-                var vm_event = ViewModel<INotifyPropertyChanged>();
-                if (vm_event != null)
-                    vm_event.PropertyChanged += ViewModelPropertyChanged;
+                var notifyingViewModel = ViewModel<INotifyPropertyChanged>();
+                if (notifyingViewModel != null)
+                    notifyingViewModel.PropertyChanged += ViewModelPropertyChanged;
 
                 if (vm != null)
                 {
@@ -103,17 +103,15 @@ namespace DalsaBex.BaseClasses
                 if (panoramaOrPivotVM != null)
                 {
                     panoOrPivot = FindName(panoramaOrPivotVM.ControlName) as ItemsControl;
-                    panoramaOrPivotVM.HidePanoramaOrPivotItem += HidePanoramOrPivotItem;
+                    panoramaOrPivotVM.HidePanoramaOrPivotItem += HidePanoramaOrPivotItem;
                     panoramaOrPivotVM.ShowPanoramaOrPivotItem += ShowPanoramaOrPivotItem;
                 }
             }
 
-            // Compatibility with page tranistion
-            IPageViewModel pvm = ViewModel<IPageViewModel>();
-
+            // Compatibility with page transition
             var rf = Utilities.RootFrame;
             if (rf != null && rf.Opacity <= 0)
-                if (pvm == null || (pvm != null && !pvm.IsNavigatingHome))
+                if (vm == null || !vm.IsNavigatingHome)
                     rf.Opacity = 1;
 
             RestoreControlStates(State);
@@ -122,13 +120,13 @@ namespace DalsaBex.BaseClasses
             // its OnNavigatedTo method
             vm.ExecuteIfNotNull(() => vm.OnNavigatedTo(e, NavigationContext, State, IsFirstLoad));
 
-            PageCancelled = pvm != null && pvm.IsNavigatingHome;
+            PageCancelled = vm != null && vm.IsNavigatingHome;
             if (PageCancelled)
             {
                 ThreadPool.QueueUserWorkItem((obj) =>
                 {
                     pageHasLoaded.WaitOne();
-                    pvm.GoHome();
+                    vm.GoHome();
                 });
 
                 return;
@@ -157,7 +155,7 @@ namespace DalsaBex.BaseClasses
                         {
                             OnViewModelLoaded();
 
-                            if(pvm != null && pvm.ApplicationBarVisibility == Visibility.Visible)
+                            if(vm != null && vm.ApplicationBarVisibility == Visibility.Visible)
                                 DisplayApplicationBar();
                         }
                         catch
@@ -525,7 +523,7 @@ namespace DalsaBex.BaseClasses
             });
         }
 
-        private void HidePanoramOrPivotItem(object sender, ParameterEventArgs<string> e)
+        private void HidePanoramaOrPivotItem(object sender, ParameterEventArgs<string> e)
         {
             this.DoThreadSafeAction(() =>
             {

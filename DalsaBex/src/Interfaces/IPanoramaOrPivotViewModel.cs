@@ -8,8 +8,6 @@ namespace DalsaBex.Interfaces
 {
     using System;
 
-    using Microsoft.Phone.Controls;
-
     public interface IPanoramaOrPivotViewModel
     {
         string ControlName { get; }

@@ -32,8 +32,7 @@ namespace DalsaBex.ApplicationServices
         {
             get
             {
-                var currentCachedFile = CoreSettings.Instance.RetrieveLocalFilePathForRemoteFile(RemoteFileUri);
-                return currentCachedFile;
+                return CoreSettings.Instance.RetrieveLocalFilePathForRemoteFile(RemoteFileUri);
             }
         }
 

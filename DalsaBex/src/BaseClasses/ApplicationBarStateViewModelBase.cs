@@ -74,7 +74,7 @@ namespace DalsaBex.BaseClasses
 
             // default is to hide everything in the state not defined otherwise
             var setFalse = new List<string>();
-            var setTrue = new List<string>();;
+            var setTrue = new List<string>();
 
             // Hiding every known button first means any button the definition does not mention
             // ends up hidden.

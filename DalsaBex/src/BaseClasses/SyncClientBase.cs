@@ -84,7 +84,7 @@ namespace DalsaBex.BaseClasses
       TResult data = default(TResult);
 
       // Synchronize download (multiple threads may come in at once).
-      lock (SyncClientBase<TClientBase, TServiceInterface>.DownloadLock)
+      lock (DownloadLock)
       {
         // Handler for the complete event.
         EventHandler<TResult> handler = (s, e) =>
@@ -93,11 +93,11 @@ namespace DalsaBex.BaseClasses
           // captured local before signalling, so the waiting thread sees them when WaitOne
           // returns.
           data = e;
-          SyncClientBase<TClientBase, TServiceInterface>.DownloadWait.Set();
+          DownloadWait.Set();
         };
 
         // Drop a signal left by a Dispose that released no caller, then add handler and invoke asynchronous method.
-        SyncClientBase<TClientBase, TServiceInterface>.DownloadWait.Reset();
+        DownloadWait.Reset();
         completedEvent.AddEventHandler(this.Proxy, handler);
         try
         {
@@ -105,7 +105,7 @@ namespace DalsaBex.BaseClasses
           asyncMethodInfo.Invoke(this.Proxy, callExpression.Arguments.Select(argument => Expression.Lambda(argument).Compile().DynamicInvoke()).ToArray());
 
           // Wait for an result.
-          SyncClientBase<TClientBase, TServiceInterface>.DownloadWait.WaitOne();
+          DownloadWait.WaitOne();
         }
         finally
         {

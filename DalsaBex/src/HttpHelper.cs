@@ -94,9 +94,9 @@ namespace DalsaBex
 
             }
 
-            private void SaveXElement(Stream strm, object RequestObject)
+            private void SaveXElement(Stream strm, object requestObject)
             {
-                XElement el = RequestObject as XElement;
+                XElement el = requestObject as XElement;
                 if (el != null)
                     el.Save(strm);
             }
@@ -163,8 +163,7 @@ namespace DalsaBex
         private static object LoadXElement(Stream strm)
         {
             StreamReader sr = new StreamReader(strm);
-            var d = XElement.Load(sr);
-            return d;
+            return XElement.Load(sr);
         }
 
         /// <summary>
@@ -340,9 +339,6 @@ namespace DalsaBex
                 if (completedCallback != null)
                     completedCallback(state);
             }
-
-            return;
-
         }
 
         /// <summary>
