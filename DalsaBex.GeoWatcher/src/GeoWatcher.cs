@@ -146,9 +146,7 @@ namespace DalsaBex.GeoWatcher
                    Math.Sin(dLon / 2) * Math.Sin(dLon / 2);
             double c = 2 * Math.Atan2(Math.Sqrt(a), Math.Sqrt(1 - a));
 
-            double d = earthRadiusKm * c;
-
-            return d;            
+            return earthRadiusKm * c;
         }
 
         public static double toRadians(this double angleInDegrees)
@@ -171,14 +169,14 @@ namespace DalsaBex.GeoWatcher
         public event EventHandler<GeoPositionStatusChangedEventArgs> StatusChanged;
 
         IList<GeoEvent> events;
-        int currentEventId;
+        int currentEventIndex;
         Timer timer;
 
 
         public TimerGeoPositionWatcher(IEnumerable<GeoEvent> events)
         {
             this.events = new List<GeoEvent>(events);
-            this.currentEventId = -1;
+            this.currentEventIndex = -1;
             this.timer = new Timer(TimerCallback, null, Timeout.Infinite, Timeout.Infinite);
             this.Status = GeoPositionStatus.Disabled;
             this.RaiseStatusChanged();
@@ -251,12 +249,12 @@ namespace DalsaBex.GeoWatcher
 
         private GeoEvent Current
         {
-            get { return this.events[this.currentEventId % this.events.Count]; }
+            get { return this.events[this.currentEventIndex % this.events.Count]; }
         }
 
         private void NextGeoEvent()
         {
-            this.currentEventId++;
+            this.currentEventIndex++;
             this.Position = new GeoPosition<GeoCoordinate>(DateTimeOffset.Now, new GeoCoordinate(
                 this.Current.Latitude,
                 this.Current.Longitude,

@@ -35,10 +35,10 @@ namespace DalsaBex.GeoWatcher
             {
                 //simulate a delay
                 Thread.Sleep(20000);
-                var addresss = ResolveAddress(coordinate);
+                var address = ResolveAddress(coordinate);
                 if (ResolveAddressCompleted != null)
                 {
-                    ResolveAddressCompleted(this, new ResolveAddressCompletedEventArgs(addresss, null, false, null));
+                    ResolveAddressCompleted(this, new ResolveAddressCompletedEventArgs(address, null, false, null));
                 }
             });
             t.Start();
