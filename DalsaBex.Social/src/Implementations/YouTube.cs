@@ -236,14 +236,12 @@ namespace DalsaBex.Social.Implementations
             requestParameters[OAuthSignatureMethodKey] = Hmacsha1SignatureType;
 
             //Perform OAuth single URL encoding and concatenate with the ampersand
-            string normalizedRequestParameters = GenerateSignatureBase(httpMethod, normalizedUrl, queryString, requestParameters);
+            string signatureBase = GenerateSignatureBase(httpMethod, normalizedUrl, queryString, requestParameters);
 
             var hashAlgorithm = new HMACSHA1 { Key = Encoding.UTF8.GetBytes(string.Format("{0}&{1}", UrlEncode(ApiSecret), string.IsNullOrEmpty(secret) ? "" : UrlEncode(secret))) };
 
             // HMAC-SHA1 gives 20 bytes, so the result is 28 Base64 characters ending in one '='.
-            var signature = ComputeHash(normalizedRequestParameters, hashAlgorithm);
-
-            return signature;
+            return ComputeHash(signatureBase, hashAlgorithm);
         }
 
         /// <summary>
@@ -329,13 +327,11 @@ namespace DalsaBex.Social.Implementations
                 return parameters;
 
             queryString = queryString.Trim(new[] {'?'});
-            var tuples = queryString.Split('&')
+            return queryString.Split('&')
                                   .Select(pair => new { pair, bits = pair.Split('=') })
                                   .Where(a => a.bits.Length == 2)
                                   .Select(a => new KeyValuePair<string, string>(a.bits[0], a.bits[1]))
                                   .ToArray();
-
-            return tuples;
         }
 
         /// <summary>

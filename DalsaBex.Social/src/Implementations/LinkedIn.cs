@@ -141,16 +141,16 @@ namespace DalsaBex.Social.Implementations
                 requestParameters[OAuthVerifierKey] = pin;
             }
 
-            var uriBuilder = new Uri(requestUrl);
+            var uri = new Uri(requestUrl);
             var normalizedUrl = requestUrl;
 
             //if we have a Querystring send it back.
-            if (!string.IsNullOrEmpty(uriBuilder.Query))
+            if (!string.IsNullOrEmpty(uri.Query))
             {
-                normalizedUrl = requestUrl.Replace(uriBuilder.Query, "");
+                normalizedUrl = requestUrl.Replace(uri.Query, "");
             }
 
-            var signature = GenerateSignature(httpMethod, normalizedUrl, uriBuilder.Query, requestParameters, secret);
+            var signature = GenerateSignature(httpMethod, normalizedUrl, uri.Query, requestParameters, secret);
 
             requestParameters[OAuthSignatureKey] = UrlEncode(signature);
 
@@ -178,8 +178,7 @@ namespace DalsaBex.Social.Implementations
             var hmacsha1 = new HMACSHA1();
             var key = string.Format("{0}&{1}", UrlEncode(ApiSecret), string.IsNullOrEmpty(secret) ? "" : UrlEncode(secret));
             hmacsha1.Key = Encoding.UTF8.GetBytes(key);
-            var sig = ComputeHash(signatureBase, hmacsha1);
-            return sig;
+            return ComputeHash(signatureBase, hmacsha1);
         }
 
         public static string GenerateNonce()
@@ -193,8 +192,7 @@ namespace DalsaBex.Social.Implementations
         {
             // Default implementation of UNIX time of the current UTC time
             TimeSpan ts = DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, 0);
-            var timestamp = Convert.ToInt64(ts.TotalSeconds).ToString();
-            return timestamp;
+            return Convert.ToInt64(ts.TotalSeconds).ToString();
         }
 
         public static string GenerateSignatureBase(string httpMethod, string normalizedUrl, string queryString, IDictionary<string, string> requestParameters)
@@ -332,8 +330,7 @@ namespace DalsaBex.Social.Implementations
                 return null;
             }
             var pairs = responseText.Split(new[] { '&' });
-            var kvps = (from pair in pairs select pair.Split(new[] { '=' }) into bits where bits.Length == 2 select new KeyValuePair<string, string>(bits[0], HttpUtility.UrlDecode(bits[1]))).ToArray();
-            return kvps;
+            return (from pair in pairs select pair.Split(new[] { '=' }) into bits where bits.Length == 2 select new KeyValuePair<string, string>(bits[0], HttpUtility.UrlDecode(bits[1]))).ToArray();
         }
 
         /// <summary>
@@ -465,16 +462,16 @@ namespace DalsaBex.Social.Implementations
         {
             var share = string.Format("<?xml version=\"1.0\" encoding=\"UTF-8\"?><share><comment>{0}</comment><visibility><code>anyone</code></visibility></share>", HttpUtility.HtmlEncode(message));
 
-            var profileUrl = "http://api.linkedin.com/v1/people/~/shares";
-            var request = CreateRequest("POST", profileUrl);
+            var sharesUrl = "http://api.linkedin.com/v1/people/~/shares";
+            var request = CreateRequest("POST", sharesUrl);
             request.BeginGetRequestStream(reqresult =>
             {
                 var req = reqresult.AsyncState as HttpWebRequest;
                 try
                 {
-                    using (var responseStream = req.EndGetRequestStream(reqresult))
+                    using (var requestStream = req.EndGetRequestStream(reqresult))
                     {
-                        using (var writer = new StreamWriter(responseStream))
+                        using (var writer = new StreamWriter(requestStream))
                         {
                             writer.Write(share);
                         }

@@ -216,7 +216,7 @@ namespace DalsaBex.Social.BaseClasses
             get { return false; }
         }
 
-        public virtual void PostVideo(Stream VideoStream, string message)
+        public virtual void PostVideo(Stream videoStream, string message)
         {
             CompletePostVideo(false, null);
         }

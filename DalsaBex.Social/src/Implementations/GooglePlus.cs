@@ -118,10 +118,10 @@ namespace DalsaBex.Social.Implementations
                  reqresult =>
                  {
                      // Get the request back from the state parameter
-                     var reqestFromResponseResult = reqresult.AsyncState as HttpWebRequest;
+                     var requestFromResult = reqresult.AsyncState as HttpWebRequest;
 
                      // End the request's async operation to get the steam
-                     using (var postDataStream = reqestFromResponseResult.EndGetRequestStream(reqresult))
+                     using (var postDataStream = requestFromResult.EndGetRequestStream(reqresult))
                      {
                          using (var reqWriter = new StreamWriter(postDataStream))
                          {
@@ -130,7 +130,7 @@ namespace DalsaBex.Social.Implementations
                      }
 
                      // Start getting the response from the request
-                     reqestFromResponseResult.BeginGetResponse(
+                     requestFromResult.BeginGetResponse(
                          result =>
                          {
                              // Get the request back from the state parameter
@@ -153,7 +153,7 @@ namespace DalsaBex.Social.Implementations
                                              LastRefreshed = DateTime.Now
                                          };
 
-                                         this.CompleteLogin2();
+                                         base.CompleteLogin();
                                      }
                                  }
                              }
@@ -163,14 +163,9 @@ namespace DalsaBex.Social.Implementations
                                  this.CompleteAuthentication(false, ex);
                              }
                          },
-                         reqestFromResponseResult);
+                         requestFromResult);
                  },
                  request);
-        }
-
-        private void CompleteLogin2()
-        {
-            base.CompleteLogin();
         }
 
         protected override void ParseSocialProfile(Stream socialProfileStream)

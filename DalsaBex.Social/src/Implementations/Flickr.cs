@@ -269,8 +269,7 @@ namespace DalsaBex.Social.Implementations
             {
                 toHash.Append(param.Key + param.Value);
             }
-            string result = MD5Core.GetHashString(toHash.ToString());
-            return result;
+            return MD5Core.GetHashString(toHash.ToString());
         }
         /// <summary>
         /// Construct the query string using the specified parameters
@@ -510,8 +509,7 @@ namespace DalsaBex.Social.Implementations
 
             hmacsha1.Key = Encoding.UTF8.GetBytes(key);
             // Returns the HMAC-SHA1 digest of the UTF-8 signature base, as Base64.
-            string signature = ComputeHash(signatureBase, hmacsha1);
-            return signature;
+            return ComputeHash(signatureBase, hmacsha1);
         }
 
         /// <summary>

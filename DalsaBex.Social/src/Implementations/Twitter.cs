@@ -191,11 +191,11 @@ namespace DalsaBex.Social.Implementations
                         throw new ArgumentNullException("result", "Request parameter is null");
 
                     using (var response = r.EndGetResponse(result))
-                    using (var reqStream = response.GetResponseStream())
+                    using (var responseStream = response.GetResponseStream())
                     {
-                        using (StreamReader reqReader = new StreamReader(reqStream))
+                        using (StreamReader responseReader = new StreamReader(responseStream))
                         {
-                            String responseText = reqReader.ReadToEnd();
+                            String responseText = responseReader.ReadToEnd();
                             var parts = ExtractTokenInfo(responseText);
                             // The reply carries the temporary request token and its secret. They
                             // are stored in AccessToken and RefreshToken so that CreateRequest
@@ -266,7 +266,7 @@ namespace DalsaBex.Social.Implementations
             // GenerateAuthorizationHeader inserts values unchanged.
             requestParameters[OAuthSignatureKey] = UrlEncode(signature);
 
-            var request = (HttpWebRequest)WebRequest.CreateHttp(normalizedUrl);
+            var request = WebRequest.CreateHttp(normalizedUrl);
             request.Method = httpMethod;
 
             request.Headers[HttpRequestHeader.Authorization] = GenerateAuthorizationHeader(requestParameters);
@@ -297,8 +297,7 @@ namespace DalsaBex.Social.Implementations
                         string.IsNullOrEmpty(secret) ? string.Empty : UrlEncode(secret)))
             };
 
-            var signature = ComputeHash(signatureBase, hmacsha1);
-            return signature;
+            return ComputeHash(signatureBase, hmacsha1);
         }
 
         /// <summary>
@@ -523,12 +522,11 @@ namespace DalsaBex.Social.Implementations
 
             // Parses a form-encoded reply such as "oauth_token=abc&oauth_token_secret=def" into
             // decoded pairs and drops any piece that does not have exactly one '='.
-            var kvps = str
+            return str
                 .Select(pair => new { pair, bits = pair.Split('=') })
                 .Where(a => a.bits.Length == 2)
                 .Select(a => new KeyValuePair<string, string>(a.bits[0], HttpUtility.UrlDecode(a.bits[1])))
                 .ToArray();
-            return kvps;
         }
 		
         private void BrowserNavigated(object sender, NavigationEventArgs e)
@@ -586,11 +584,11 @@ namespace DalsaBex.Social.Implementations
                                                                        throw new ArgumentNullException("result", "Request is null");
 
                                                                    using (var response = r.EndGetResponse(result))
-                                                                   using (var reqStream = response.GetResponseStream())
+                                                                   using (var responseStream = response.GetResponseStream())
                                                                    {
-                                                                       using (StreamReader reqReader = new StreamReader(reqStream))
+                                                                       using (StreamReader responseReader = new StreamReader(responseStream))
                                                                        {
-                                                                           String responseText = reqReader.ReadToEnd();
+                                                                           String responseText = responseReader.ReadToEnd();
                                                                            var parts = ExtractTokenInfo(responseText);
                                                                            // The reply carries the long-lived token and secret
                                                                            // along with the account's numeric id and screen
@@ -661,14 +659,14 @@ namespace DalsaBex.Social.Implementations
                                                                                         throw new ArgumentNullException("result", "Request parameter is null");
 
                                                                                     using (var response = r.EndGetResponse(result))
-                                                                                    using (var reqStreams = response.GetResponseStream())
+                                                                                    using (var responseStream = response.GetResponseStream())
                                                                                     {
-                                                                                        using (StreamReader reqReader = new StreamReader(reqStreams))
+                                                                                        using (StreamReader responseReader = new StreamReader(responseStream))
                                                                                         {
                                                                                             // The reply body is read but ignored. Success means
                                                                                             // only that the request finished without an
                                                                                             // exception.
-                                                                                            reqReader.ReadToEnd();
+                                                                                            responseReader.ReadToEnd();
                                                                                             CompletePost(true);
                                                                                         }
                                                                                     }
