@@ -187,14 +187,12 @@ namespace DalsaBex.WindowsPhone.Controls
         /// </summary>
         private void GenerateChildren(string text)
         {
-            bool parseTweetXml = LinkTwitterUsers;
-
             Links = new List<Link>();
 
             var textElements = ParseHtml(text);
 
             // should we extract hash tags and @usernames and convert them into links?
-            if (parseTweetXml)
+            if (LinkTwitterUsers)
             {
                 ExtractTwitterUsersAndHashtags(textElements);
             }
@@ -249,14 +247,14 @@ namespace DalsaBex.WindowsPhone.Controls
             int lastIdx = 0;
             int boldCount = 0;
             int italicsCount = 0;
-            int underscoreCount = 0;
+            int underlineCount = 0;
             bool wasLastALinebreak = false;
 
             while (currentMatch.Index >= 0 && currentMatch.Length > 0)
             {
                 // Add the text leading up to the match as text content
                 var extractedElements = ExtractHtmlText(text, lastIdx, currentMatch.Index, tagFinder,
-                    boldCount > 0, italicsCount > 0, underscoreCount > 0);
+                    boldCount > 0, italicsCount > 0, underlineCount > 0);
                 lastIdx = currentMatch.Index + currentMatch.Length;
 
                 if (extractedElements.FirstOrDefault() != null)
@@ -288,7 +286,7 @@ namespace DalsaBex.WindowsPhone.Controls
                 }
                 else if (lowerCaseTag == "<u>" || lowerCaseTag == "</u>")
                 {
-                    underscoreCount += (isEnd ? -1 : 1);
+                    underlineCount += (isEnd ? -1 : 1);
                 }
                 //<a href="link"> 
                 else if (lowerCaseTag.StartsWith("<a ") || lowerCaseTag == "<a>" || lowerCaseTag == "</a>")
@@ -326,7 +324,7 @@ namespace DalsaBex.WindowsPhone.Controls
                                     commentStr = "Link";
                                 }
 
-                                textElements.Add(CreateLinkText(commentStr, commentLink, boldCount > 0, italicsCount > 0, underscoreCount > 0));
+                                textElements.Add(CreateLinkText(commentStr, commentLink, boldCount > 0, italicsCount > 0, underlineCount > 0));
                             }
                         }
                     }
@@ -366,13 +364,13 @@ namespace DalsaBex.WindowsPhone.Controls
 
                         string commentLink = String.Format(YouTubeWatchLink, videoId);
 
-                        textElements.Add(CreateLinkText("Watch on YouTube", commentLink, boldCount > 0, italicsCount > 0, underscoreCount > 0));
+                        textElements.Add(CreateLinkText("Watch on YouTube", commentLink, boldCount > 0, italicsCount > 0, underlineCount > 0));
                     }
                 }
                 else if (lowerCaseTag.Contains("<li"))
                 {
                     // Add another line and a bullet point for list items (such as within an ingredient or pattern list)
-                    textElements.Add(CreateRawText("* ", boldCount > 0, italicsCount > 0, underscoreCount > 0));
+                    textElements.Add(CreateRawText("* ", boldCount > 0, italicsCount > 0, underlineCount > 0));
                 }
 
                 currentMatch = tagFinder.Match(text, lastIdx);
@@ -382,14 +380,14 @@ namespace DalsaBex.WindowsPhone.Controls
                     if (!moreAdded)
                     {
                         // Add "..." to indicate a truncated message.
-                        textElements.Add(CreateRawText(MoreText, boldCount > 0, italicsCount > 0, underscoreCount > 0));
+                        textElements.Add(CreateRawText(MoreText, boldCount > 0, italicsCount > 0, underlineCount > 0));
                     }
                     return textElements;
                 }
 
             }
 
-            var extractedEl = StringToTextContent(text.Substring(lastIdx), (boldCount > 0), (italicsCount > 0), (underscoreCount > 0));
+            var extractedEl = StringToTextContent(text.Substring(lastIdx), (boldCount > 0), (italicsCount > 0), (underlineCount > 0));
             if (extractedEl.FirstOrDefault() != null)
             {
                 textElements.AddRange(extractedEl);
@@ -411,8 +409,7 @@ namespace DalsaBex.WindowsPhone.Controls
             int startIdx = match.Index;
             int endIdx = closeTagMatch.Success ? closeTagMatch.Index + closeTagMatch.Length : itemText.Length;
 
-            string commentStr = itemText.Substring(startIdx, endIdx - startIdx);
-            return commentStr;
+            return itemText.Substring(startIdx, endIdx - startIdx);
         }
 
         #endregion
@@ -612,14 +609,12 @@ namespace DalsaBex.WindowsPhone.Controls
 
         protected virtual Run CreateTextRun(string text, bool isBold, bool isItalics, bool htmlFontStylesEnabled)
         { 
-            var run = new Run
+            return new Run
                   {
                         FontWeight = isBold && EnableHtmlFontStyles ? FontWeights.Bold : FontWeights.Normal,
                         FontStyle = isItalics && EnableHtmlFontStyles ? FontStyles.Italic : FontStyles.Normal,
                         Text = text
                   };
-
-            return run;
         }
 
         internal virtual Run CreateTextRun(RawText text)
@@ -641,7 +636,7 @@ namespace DalsaBex.WindowsPhone.Controls
 
         internal virtual HyperlinkButton CreateLink(LinkText text)
         {
-            var hyperlink = new HyperlinkButton
+            return new HyperlinkButton
             {
                 FontWeight = text.IsBold ? FontWeights.Bold : FontWeights.Normal,
                 FontStyle = text.IsItalics ? FontStyles.Italic : FontStyles.Normal,
@@ -652,8 +647,6 @@ namespace DalsaBex.WindowsPhone.Controls
                 HorizontalAlignment = HorizontalAlignment.Left,
                 Margin = new Thickness(-12, 0, -12, 0)
             };
-
-            return hyperlink;
         }
 
         private static string[] DesignDecoder(string input)
