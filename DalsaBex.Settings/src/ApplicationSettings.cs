@@ -16,12 +16,12 @@ namespace DalsaBex.Settings
         {
             lock (LockObject)
             {
-                object memoryRetrievedItem;
+                object setting;
                 try
                 {
-                    if (this.inMemorySettings.TryGetValue(settingKey, out memoryRetrievedItem))
+                    if (this.inMemorySettings.TryGetValue(settingKey, out setting))
                     {
-                        return (T)memoryRetrievedItem;
+                        return (T)setting;
                     }
                 }
                 catch
@@ -31,12 +31,12 @@ namespace DalsaBex.Settings
 
                 try
                 {
-                    if (IsolatedStorageSettings.ApplicationSettings.TryGetValue(settingKey, out memoryRetrievedItem))
+                    if (IsolatedStorageSettings.ApplicationSettings.TryGetValue(settingKey, out setting))
                     {
-                        this.inMemorySettings[settingKey] = memoryRetrievedItem;
+                        this.inMemorySettings[settingKey] = setting;
                         try
                         {
-                            return (T)memoryRetrievedItem;
+                            return (T)setting;
                         }
                         catch
                         {
@@ -102,12 +102,10 @@ namespace DalsaBex.Settings
 
         protected bool ValueExists(string settingKey)
         {
-            bool exists;
             lock (LockObject)
             {
-                exists = IsolatedStorageSettings.ApplicationSettings.Contains(settingKey);
+                return IsolatedStorageSettings.ApplicationSettings.Contains(settingKey);
             }
-            return exists;
         }
 
         public void ClearAllSettings()
@@ -169,8 +167,7 @@ namespace DalsaBex.Settings
 
                 using (var fs = this.Store.OpenFile(fileName, System.IO.FileMode.Open, System.IO.FileAccess.Read))
                 {
-                    var loaded = (T)serializer.ReadObject(fs);
-                    return loaded;
+                    return (T)serializer.ReadObject(fs);
                 }
             }
             catch (Exception)
