@@ -6,9 +6,7 @@ using DalsaBex.SocialReader.Lists;
 using System.ComponentModel;
 using System.Collections.ObjectModel;
 using DalsaBex.Security;
-using System.Collections.Generic;
 using Microsoft.Phone.Shell;
-using System.Linq;
 using DalsaBex;
 
 namespace DalsaBex.SocialReader

@@ -26,10 +26,10 @@ namespace DalsaBex.SocialReader.Pages.Main
 		{
 			Configuration = Application.Current.Resources["Configuration"] as ReaderConfiguration;
 
-			Repository.IsUpdatingChanged += new EventHandler(Repository_UpdateComplete);
+			Repository.IsUpdatingChanged += Repository_IsUpdatingChanged;
 			// Sets the current state here, because the event reports only later changes.
 			IsUpdating = Repository.IsUpdating;
-			Repository.SocialFeedLoaded += new EventHandler<ParameterEventArgs<SocialActivity>>(SocialFeedLoaded);
+			Repository.SocialFeedLoaded += SocialFeedLoaded;
 		}
 
 		public Guid AdGacAppId
@@ -86,7 +86,7 @@ namespace DalsaBex.SocialReader.Pages.Main
 
 		}
 
-		private void Repository_UpdateComplete(object sender, EventArgs e)
+		private void Repository_IsUpdatingChanged(object sender, EventArgs e)
 		{
 			// IsUpdating is read again from the repository inside the queued call instead of being
 			// taken from the event, so it reflects the state at the time the call runs.

@@ -24,7 +24,7 @@ namespace DalsaBex.SocialReader.Parsers
 
 			// All link elements are scanned, including those inside entries; only rel values
 			// refresh and next are kept, each written in document order.
-			var links = root.Descendants(ns.GetName("link")).Select(link => link).ToArray();
+			var links = root.Descendants(ns.GetName("link")).ToArray();
 
 			foreach (var link in links)
 			{
@@ -42,7 +42,7 @@ namespace DalsaBex.SocialReader.Parsers
 				}
 			}
 
-			var entries = root.Descendants(ns.GetName("entry"))
+			return root.Descendants(ns.GetName("entry"))
 				.Select(entry => new {entry, content = Utilities.SafeElementValue(entry, ns.GetName("content"))})
 				.Select(a => new
 					{
@@ -60,8 +60,6 @@ namespace DalsaBex.SocialReader.Parsers
 					TimeStamp = SafeParse(Utilities.SafeElementValue(a.entry, ns.GetName("published"))),
 				})
 				.OfType<SocialActivity>();
-
-			return entries;
 		}
 		#endregion
 
@@ -70,8 +68,7 @@ namespace DalsaBex.SocialReader.Parsers
 		{
 			// Tweet content arrives HTML-encoded, so it is decoded, &apos; is turned into an
 			// apostrophe, and then the markup is stripped.
-			content = Utilities.StripMarkup(HttpUtility.HtmlDecode(content).Replace("&apos;", "'"));
-			return content;
+			return Utilities.StripMarkup(HttpUtility.HtmlDecode(content).Replace("&apos;", "'"));
 		}
 
 		private static string TwitterAuthorFromAuthorString(string authorString)

@@ -17,7 +17,7 @@ namespace DalsaBex.SocialReader.Parsers
 			var root = XElement.Load(activityStream);
 			var ns = XNamespace.Get("http://www.w3.org/2005/Atom");
 
-			var entries = root.Descendants(ns.GetName("entry"))
+			return root.Descendants(ns.GetName("entry"))
 				.Select(entry => new {entry, title = Utilities.SafeElementValue(entry, ns.GetName("title"))})
 				.Select(a => new {a.entry, a.title, descContainer = Utilities.SafeElementValue(a.entry, ns.GetName("content"))})
 				.Select(a => new
@@ -35,7 +35,6 @@ namespace DalsaBex.SocialReader.Parsers
 					TimeStamp = SafeParse(Utilities.SafeElementValue(a.entry, ns.GetName("published"))),
 				})
 				.OfType<SocialActivity>();
-			return entries;
 		}
 	}
 }

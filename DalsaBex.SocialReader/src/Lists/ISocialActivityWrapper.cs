@@ -1,5 +1,3 @@
-using DalsaBex.SocialReader.Lists;
-
 namespace DalsaBex.SocialReader.Lists
 {
     public interface ISocialActivityWrapper

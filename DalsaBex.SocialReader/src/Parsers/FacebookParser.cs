@@ -36,9 +36,8 @@ namespace DalsaBex.SocialReader.Parsers
 				ReaderSettings.Instance.WriteRefreshLink(source, wrapper.Paging.Previous);
 			}
 
-			var messageData = wrapper.Data;
 			//Load the socialActivities from the message data
-			return messageData
+			return wrapper.Data
 				.Select(msg => new TSocialActivity
 				{
 					Id = msg.Id,

@@ -115,12 +115,12 @@ namespace DalsaBex.SocialReader.Pages.Reader
                     from act in ActivityList
                     select new {act, idx= idx++};
 
-                var navigationListWithIndex =
+                var matchingActivities =
                     from a in comboList
                     where a.act.SocialActivity.FeedSource.Source == navigationSource && a.act.SocialActivity.Id == navigationId
                     select a.act;
 
-                ISocialActivityWrapper navActivity = navigationListWithIndex.FirstOrDefault();
+                ISocialActivityWrapper navActivity = matchingActivities.FirstOrDefault();
                 ActivityIndex = idx;
 
                 if (navActivity != null)
@@ -143,13 +143,13 @@ namespace DalsaBex.SocialReader.Pages.Reader
 
             if (Activity != null && !Activity.SocialActivity.HasShortenedUrl)
             {
-                BitLyHelper.ShortenUrl(Activity.SocialActivity.Url, SecuritySettings.Instance.BitLyUserName, SecuritySettings.Instance.BitLyApiKey, (Action<string>)ShortenCallback);
+                BitLyHelper.ShortenUrl(Activity.SocialActivity.Url, SecuritySettings.Instance.BitLyUserName, SecuritySettings.Instance.BitLyApiKey, ShortenCallback);
             }
         }
 
-        private void ShortenCallback(string obj)
+        private void ShortenCallback(string shortenedUrl)
         {
-            Activity.SocialActivity.ShortenedUrl = obj;
+            Activity.SocialActivity.ShortenedUrl = shortenedUrl;
         }
         #endregion
 
@@ -351,15 +351,15 @@ namespace DalsaBex.SocialReader.Pages.Reader
 
         private void HideAllApplicationBarItems()
         {
-            Utilities.SafeRaise(HideApplicationBarItemByName, this, (ParameterEventArgs<string>)"comment");
-            Utilities.SafeRaise(HideApplicationBarItemByName, this, (ParameterEventArgs<string>)"retweet");
-            Utilities.SafeRaise(HideApplicationBarItemByName, this, (ParameterEventArgs<string>)"share");
-            Utilities.SafeRaise(HideApplicationBarItemByName, this, (ParameterEventArgs<string>)"reply");
-            Utilities.SafeRaise(HideApplicationBarItemByName, this, (ParameterEventArgs<string>)"reply all");
-            Utilities.SafeRaise(HideApplicationBarItemByName, this, (ParameterEventArgs<string>)"email");
-            Utilities.SafeRaise(HideApplicationBarItemByName, this, (ParameterEventArgs<string>)"ok");
-            Utilities.SafeRaise(HideApplicationBarItemByName, this, (ParameterEventArgs<string>)"cancel");
-            Utilities.SafeRaise(HideApplicationBarItemByName, this, (ParameterEventArgs<string>)"tweet");
+            Utilities.SafeRaise(HideApplicationBarItemByName, this, "comment");
+            Utilities.SafeRaise(HideApplicationBarItemByName, this, "retweet");
+            Utilities.SafeRaise(HideApplicationBarItemByName, this, "share");
+            Utilities.SafeRaise(HideApplicationBarItemByName, this, "reply");
+            Utilities.SafeRaise(HideApplicationBarItemByName, this, "reply all");
+            Utilities.SafeRaise(HideApplicationBarItemByName, this, "email");
+            Utilities.SafeRaise(HideApplicationBarItemByName, this, "ok");
+            Utilities.SafeRaise(HideApplicationBarItemByName, this, "cancel");
+            Utilities.SafeRaise(HideApplicationBarItemByName, this, "tweet");
         }
 
         private void SetupApplicationBar()
@@ -372,25 +372,25 @@ namespace DalsaBex.SocialReader.Pages.Reader
             {
                 case Source.RSS:
                 case Source.Atom:
-                    DoFacebookAction(() => Utilities.SafeRaise(ShowApplicationBarItemByName, this, (ParameterEventArgs<string>)"share"));
-                    Utilities.SafeRaise(ShowApplicationBarItemByName, this, (ParameterEventArgs<string>)"email");
-                    DoTwitterAction(() => Utilities.SafeRaise(ShowApplicationBarItemByName, this, (ParameterEventArgs<string>)"tweet"));
+                    DoFacebookAction(() => Utilities.SafeRaise(ShowApplicationBarItemByName, this, "share"));
+                    Utilities.SafeRaise(ShowApplicationBarItemByName, this, "email");
+                    DoTwitterAction(() => Utilities.SafeRaise(ShowApplicationBarItemByName, this, "tweet"));
                     break;
                 case Source.Twitter:
-                    DoTwitterAction(() => Utilities.SafeRaise(ShowApplicationBarItemByName, this, (ParameterEventArgs<string>)"retweet"));
-                    DoTwitterAction(() => Utilities.SafeRaise(ShowApplicationBarItemByName, this, (ParameterEventArgs<string>)"reply"));
-                    DoTwitterAction(() => Utilities.SafeRaise(ShowApplicationBarItemByName, this, (ParameterEventArgs<string>)"reply all"));
-                    DoTwitterAction(() => Utilities.SafeRaise(ShowApplicationBarItemByName, this, (ParameterEventArgs<string>)"tweet"));
+                    DoTwitterAction(() => Utilities.SafeRaise(ShowApplicationBarItemByName, this, "retweet"));
+                    DoTwitterAction(() => Utilities.SafeRaise(ShowApplicationBarItemByName, this, "reply"));
+                    DoTwitterAction(() => Utilities.SafeRaise(ShowApplicationBarItemByName, this, "reply all"));
+                    DoTwitterAction(() => Utilities.SafeRaise(ShowApplicationBarItemByName, this, "tweet"));
                     break;
                 case Source.Facebook:
-                    DoFacebookAction(() => Utilities.SafeRaise(ShowApplicationBarItemByName, this, (ParameterEventArgs<string>)"comment"));
-                    DoFacebookAction(() => Utilities.SafeRaise(ShowApplicationBarItemByName, this, (ParameterEventArgs<string>)"share"));
-                    Utilities.SafeRaise(ShowApplicationBarItemByName, this, (ParameterEventArgs<string>)"email");
-                    DoTwitterAction(() => Utilities.SafeRaise(ShowApplicationBarItemByName, this, (ParameterEventArgs<string>)"tweet"));
+                    DoFacebookAction(() => Utilities.SafeRaise(ShowApplicationBarItemByName, this, "comment"));
+                    DoFacebookAction(() => Utilities.SafeRaise(ShowApplicationBarItemByName, this, "share"));
+                    Utilities.SafeRaise(ShowApplicationBarItemByName, this, "email");
+                    DoTwitterAction(() => Utilities.SafeRaise(ShowApplicationBarItemByName, this, "tweet"));
                     break;
             }
-            Utilities.SafeRaise(EnableApplicationBarItemByName, this, (DualParameterEventArgs<string, bool>)new object[] { "previous", ActivityIndex > 0 });
-            Utilities.SafeRaise(EnableApplicationBarItemByName, this, (DualParameterEventArgs<string, bool>)new object[] { "next", ActivityIndex < ActivityList.Count - 1 });
+            Utilities.SafeRaise(EnableApplicationBarItemByName, this, "previous", ActivityIndex > 0);
+            Utilities.SafeRaise(EnableApplicationBarItemByName, this, "next", ActivityIndex < ActivityList.Count - 1);
         }
 
         private void DoFacebookAction(Action action)
@@ -430,8 +430,8 @@ namespace DalsaBex.SocialReader.Pages.Reader
 
             }
             HideAllApplicationBarItems();
-            Utilities.SafeRaise(ShowApplicationBarItemByName, this, (ParameterEventArgs<string>)"ok");
-            Utilities.SafeRaise(ShowApplicationBarItemByName, this, (ParameterEventArgs<string>)"cancel");
+            Utilities.SafeRaise(ShowApplicationBarItemByName, this, "ok");
+            Utilities.SafeRaise(ShowApplicationBarItemByName, this, "cancel");
             ShareVisibility = Visibility.Visible;
         }
 
@@ -597,8 +597,8 @@ namespace DalsaBex.SocialReader.Pages.Reader
 
         private void HideTextEntry()
         {
-            Utilities.SafeRaise(HideApplicationBarItemByName, this, (ParameterEventArgs<string>)"ok");
-            Utilities.SafeRaise(HideApplicationBarItemByName, this, (ParameterEventArgs<string>)"cancel");
+            Utilities.SafeRaise(HideApplicationBarItemByName, this, "ok");
+            Utilities.SafeRaise(HideApplicationBarItemByName, this, "cancel");
             ShareVisibility = Visibility.Collapsed;
             SetupApplicationBar();
         }
